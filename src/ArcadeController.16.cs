@@ -805,6 +805,119 @@ public sealed partial class ArcadeController : MonoBehaviour
         _memoryHiddenStyle = null;
     }
 
+    /// <summary>
+    /// Builds, once until RefreshStyles clears them, every texture that DestroyTextures releases
+    /// and every style that RefreshStyles drops. Colours follow the equipped theme and board; high
+    /// contrast darkens the panels and brightens the text, and large text raises every font size.
+    /// </summary>
+    private void EnsureStyles()
+    {
+        if (_stylesReady) return;
+        bool classic = string.IsNullOrEmpty(_selectedTheme) || _selectedTheme == "classic";
+        _themeAccent = classic ? new Color(0.42f, 0.96f, 0.78f) : GetCosmeticColor(_selectedTheme, 0f);
+        _themeMuted = _highContrast ? new Color(0.92f, 0.94f, 0.96f) : Color.Lerp(new Color(0.66f, 0.72f, 0.76f), _themeAccent, classic ? 0f : 0.2f);
+        Color panel = _highContrast ? new Color(0.01f, 0.01f, 0.02f, 0.99f) : Color.Lerp(new Color(0.05f, 0.07f, 0.09f, 0.97f), _themeAccent * 0.3f, 0.12f);
+        Color inset = _highContrast ? new Color(0.08f, 0.08f, 0.1f, 1f) : new Color(panel.r + 0.05f, panel.g + 0.06f, panel.b + 0.07f, 0.98f);
+        Color board = _selectedBoard == "default_board" ? new Color(0.07f, 0.09f, 0.11f) : Color.Lerp(new Color(0.07f, 0.09f, 0.11f), GetCosmeticColor(_selectedBoard, 0f), 0.22f);
+        Color button = Color.Lerp(new Color(0.12f, 0.16f, 0.19f), _themeAccent, _highContrast ? 0.12f : 0.18f);
+        _panelTexture = MakeTexture(1, panel, 0f);
+        _panelInsetTexture = MakeTexture(1, inset, 0f);
+        _solidTexture = MakeTexture(1, Color.white, 0f);
+        _circleTexture = MakeTexture(32, Color.white, 1f);
+        _sparkTexture = MakeTexture(32, Color.white, 16f);
+        _buttonTexture = MakeTexture(1, button, 0f);
+        _buttonHoverTexture = MakeTexture(1, Color.Lerp(button, _themeAccent, 0.25f), 0f);
+        _buttonActiveTexture = MakeTexture(1, Color.Lerp(button, _themeAccent, 0.45f), 0f);
+        _hiddenTileTexture = MakeTexture(1, Color.Lerp(board, Color.white, 0.16f), 0f);
+        _hiddenTileHoverTexture = MakeTexture(1, Color.Lerp(board, _themeAccent, 0.3f), 0f);
+        _revealedTileTexture = MakeTexture(1, Color.Lerp(board, new Color(0f, 0f, 0f), 0.3f), 0f);
+        _flagTileTexture = MakeTexture(1, Color.Lerp(board, new Color(1f, 0.6f, 0.1f), 0.25f), 0f);
+        _mineTileTexture = MakeTexture(1, new Color(0.45f, 0.08f, 0.08f), 0f);
+        _snakeBoardTexture = MakeTexture(1, board, 0f);
+        _snakeGridTexture = MakeTexture(1, Color.Lerp(board, Color.white, 0.08f), 0f);
+        _snakeBodyTexture = MakeTexture(1, Color.Lerp(_themeAccent, board, 0.25f), 0f);
+        _snakeHeadTexture = MakeTexture(1, _themeAccent, 0f);
+        _snakeFoodTexture = MakeTexture(32, new Color(1f, 0.35f, 0.3f), 1f);
+        _boardAltTexture = MakeTexture(1, Color.Lerp(board, Color.white, 0.06f), 0f);
+        _escapeFloorTexture = MakeTexture(1, board, 0f);
+        _escapeWallTexture = MakeTexture(1, Color.Lerp(board, Color.white, 0.22f), 0f);
+        _escapePlayerTexture = MakeTexture(1, _themeAccent, 0f);
+        _escapeMonsterTexture = MakeTexture(1, new Color(0.86f, 0.2f, 0.24f), 0f);
+        _escapeTreasureTexture = MakeTexture(32, new Color(1f, 0.8f, 0.25f), 1f);
+        _escapeExitTexture = MakeTexture(1, new Color(0.3f, 0.55f, 1f), 0f);
+        _escapeGlowTexture = MakeTexture(32, _themeAccent, 16f);
+
+        int bigger = _largeText ? 4 : 0;
+        Color text = Color.white;
+        _panelStyle = new GUIStyle { padding = new RectOffset(12, 12, 12, 12) };
+        _panelStyle.normal.background = _panelTexture;
+        _titleStyle = MakeTextStyle(26 + bigger, FontStyle.Bold, _highContrast ? text : _themeAccent, TextAnchor.MiddleLeft);
+        _subtitleStyle = MakeTextStyle(15 + bigger, FontStyle.Normal, _themeMuted, TextAnchor.MiddleLeft);
+        _bodyStyle = MakeTextStyle(15 + bigger, FontStyle.Normal, text, TextAnchor.UpperLeft);
+        _mutedStyle = MakeTextStyle(13 + bigger, FontStyle.Normal, _themeMuted, TextAnchor.UpperLeft);
+        _buttonStyle = MakeButtonStyle(15 + bigger, _buttonTexture, _buttonHoverTexture);
+        _smallButtonStyle = MakeButtonStyle(13 + bigger, _buttonTexture, _buttonHoverTexture);
+        _cardStyle = MakeButtonStyle(14 + bigger, _panelInsetTexture, _buttonHoverTexture);
+        _cardStyle.alignment = TextAnchor.UpperLeft;
+        _tileStyle = MakeButtonStyle(16 + bigger, _hiddenTileTexture, _hiddenTileHoverTexture);
+        _revealedStyle = MakeTextStyle(16 + bigger, FontStyle.Bold, text, TextAnchor.MiddleCenter);
+        _revealedStyle.normal.background = _revealedTileTexture;
+        _numberStyle = MakeTextStyle(16 + bigger, FontStyle.Bold, text, TextAnchor.MiddleCenter);
+        // Indexed by the neighbour count 1..8, as Minesweeper colours its numbers.
+        Color[] numberColors = { text, new Color(0.4f, 0.7f, 1f), new Color(0.4f, 0.9f, 0.45f), new Color(1f, 0.45f, 0.4f), new Color(0.75f, 0.5f, 1f), new Color(1f, 0.65f, 0.25f), new Color(0.3f, 0.9f, 0.9f), new Color(0.95f, 0.95f, 0.95f), new Color(0.7f, 0.7f, 0.7f) };
+        _numberStyles = new GUIStyle[numberColors.Length];
+        for (int i = 0; i < numberColors.Length; i++)
+        {
+            _numberStyles[i] = new GUIStyle(_numberStyle);
+            _numberStyles[i].normal.textColor = _highContrast ? text : numberColors[i];
+        }
+        _escapeLabelStyle = MakeTextStyle(14 + bigger, FontStyle.Bold, text, TextAnchor.MiddleCenter);
+        _mergeTileStyle = MakeTextStyle(26, FontStyle.Bold, text, TextAnchor.MiddleCenter);
+        _memoryTileStyle = MakeButtonStyle(24 + bigger, _revealedTileTexture, _revealedTileTexture);
+        _memoryHiddenStyle = MakeButtonStyle(24 + bigger, _hiddenTileTexture, _hiddenTileHoverTexture);
+        _stylesReady = true;
+    }
+
+    private static GUIStyle MakeTextStyle(int fontSize, FontStyle fontStyle, Color color, TextAnchor alignment)
+    {
+        GUIStyle style = new GUIStyle { fontSize = fontSize, fontStyle = fontStyle, alignment = alignment, wordWrap = true };
+        style.normal.textColor = color;
+        return style;
+    }
+
+    private GUIStyle MakeButtonStyle(int fontSize, Texture2D background, Texture2D hover)
+    {
+        GUIStyle style = MakeTextStyle(fontSize, FontStyle.Bold, Color.white, TextAnchor.MiddleCenter);
+        style.padding = new RectOffset(8, 8, 4, 4);
+        style.normal.background = background;
+        style.hover.background = hover;
+        style.hover.textColor = Color.white;
+        style.active.background = _buttonActiveTexture;
+        style.active.textColor = Color.white;
+        return style;
+    }
+
+    /// <summary>
+    /// A square texture of one colour. With a fade above zero it is a disc whose alpha falls to
+    /// nothing over that many pixels at the rim: 1 gives a crisp circle, half the size a soft glow.
+    /// </summary>
+    private static Texture2D MakeTexture(int size, Color color, float fade)
+    {
+        Texture2D texture = new Texture2D(size, size);
+        float radius = size * 0.5f;
+        for (int y = 0; y < size; y++)
+        {
+            for (int x = 0; x < size; x++)
+            {
+                Color pixel = color;
+                if (fade > 0f) pixel.a *= Mathf.Clamp01((radius - Vector2.Distance(new Vector2(x + 0.5f, y + 0.5f), new Vector2(radius, radius))) / fade);
+                texture.SetPixel(x, y, pixel);
+            }
+        }
+        texture.Apply();
+        return texture;
+    }
+
     private void ReadBrickBreakerInput(float delta)
     {
         if (_brickBreaker.IsGameOver)

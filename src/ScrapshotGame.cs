@@ -47,6 +47,8 @@ namespace Zenmeren.REPOArcade
 
     internal sealed class ScrapshotProjectile
     {
+        // Type 0 is the plain Scrap Ball; the special shots come in this order in the ammo slots.
+        public const int Shock = 1, Boom = 2, Splitter = 3;
         public Vector2 Position;
         public Vector2 Velocity;
         public int Type;

@@ -1,0 +1,53 @@
+// Drives the plugin through the example program's host, in a game folder of its own.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ArcadeHost;
+using UnityEngine;
+using Xunit;
+using Zenmeren.REPOArcade;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace REPOArcade.Tests
+{
+    internal sealed class Arcade : IDisposable
+    {
+        public readonly string Folder;
+        public readonly StringWriter Output = new StringWriter();
+        public Host Host;
+
+        public Arcade(string folder = null)
+        {
+            Folder = folder ?? Directory.CreateTempSubdirectory("arcade").FullName;
+            Host = new Host(Output);
+            Host.Start(Folder);
+        }
+
+        public string StatsPath => Path.Combine(Folder, "BepInEx", "config", "REPOArcade.stats");
+        public ArcadeController Controller => GameObject.Find("Zenmeren_REPOArcade_Controller").GetComponent<ArcadeController>();
+
+        public Arcade Run(params string[] commands)
+        {
+            foreach (string command in commands) Host.Execute(command);
+            return this;
+        }
+
+        public string Screen => string.Join("\n", Host.Screen.Select(i => i.Text));
+        public bool Shows(string text) => Host.Screen.Any(i => i.Text.Contains(text, StringComparison.OrdinalIgnoreCase));
+
+        public Dictionary<string, string> Stats() => File.ReadAllLines(StatsPath).Where(l => l.Contains('='))
+            .ToDictionary(l => l.Substring(0, l.IndexOf('=')), l => l.Substring(l.IndexOf('=') + 1));
+
+        public Arcade Restart()
+        {
+            Host.Stop();
+            Host = new Host(Output);
+            Host.Start(Folder);
+            return this;
+        }
+
+        public void Dispose() => Host.Stop();
+    }
+}
