@@ -72,6 +72,7 @@ namespace ArcadeHost
                     case "hold": Key(ParseKey(words[1]), Number(words[2])); break;
                     case "type":
                         Frame(events: rest.Select(c => new Event { type = EventType.KeyDown, character = c }).ToArray());
+                        Frame();
                         break;
                     case "click": case "rclick": Click(Find(rest), words[0] == "rclick" ? 1 : 0); break;
                     case "clickat": case "rclickat": Click(new Vector2(Number(words[1]), Number(words[2])), words[0] == "rclickat" ? 1 : 0); break;
@@ -106,7 +107,7 @@ namespace ArcadeHost
         private Vector2 Find(string text)
         {
             foreach (DrawnItem item in _screen)
-                if (item.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0) return item.ScreenRect.center;
+                if (item.Text.Replace('\n', ' ').IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0) return item.ScreenRect.center;
             throw new ArgumentException("nothing on the screen reads " + text);
         }
 
@@ -114,6 +115,7 @@ namespace ArcadeHost
         {
             for (int i = 0; i < frames; i++)
                 Frame(down: i == 0 ? key : KeyCode.None, held: key, events: i == 0 ? new[] { new Event { type = EventType.KeyDown, keyCode = key } } : null);
+            Frame();
         }
 
         private void Click(Vector2 at, int button)
@@ -121,6 +123,7 @@ namespace ArcadeHost
             _mouse = at;
             Frame(events: new[] { new Event { type = EventType.MouseDown, button = button } });
             Frame(events: new[] { new Event { type = EventType.MouseUp, button = button } });
+            Frame();
         }
 
         private void Drag(Vector2 from, Vector2 to)
@@ -133,6 +136,7 @@ namespace ArcadeHost
                 Frame(events: new[] { new Event { type = EventType.MouseDrag } });
             }
             Frame(events: new[] { new Event { type = EventType.MouseUp } });
+            Frame();
         }
 
         private void Pad(string button)
@@ -153,7 +157,8 @@ namespace ArcadeHost
             GameObject.All.SelectMany(g => g.Components).OfType<MonoBehaviour>().Where(b => b.enabled).ToList();
 
         /// <summary>
-        /// One frame of Unity's loop at 60 frames a second: time and input advance, every enabled
+        /// One frame of Unity's loop (each input command ends with an idle one, so that the screen
+        /// shows its outcome) at 60 frames a second: time and input advance, every enabled
         /// behaviour gets Update, then OnGUI once for Layout, once for each input event, and once
         /// for Repaint, with Event.current set.
         /// </summary>

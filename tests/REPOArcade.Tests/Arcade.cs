@@ -28,11 +28,28 @@ namespace REPOArcade.Tests
         public string StatsPath => Path.Combine(Folder, "BepInEx", "config", "REPOArcade.stats");
         public ArcadeController Controller => GameObject.Find("Zenmeren_REPOArcade_Controller").GetComponent<ArcadeController>();
 
+        /// <summary>Runs host commands; a command that the host refuses fails the test.</summary>
         public Arcade Run(params string[] commands)
         {
-            foreach (string command in commands) Host.Execute(command);
+            foreach (string command in commands)
+            {
+                int before = Output.GetStringBuilder().Length;
+                Host.Execute(command);
+                string said = Output.ToString().Substring(before);
+                if (said.StartsWith("error:")) throw new Xunit.Sdk.XunitException(said);
+            }
             return this;
         }
+
+        /// <summary>Clicks the button whose whole text is the given one (other items may contain it).</summary>
+        public Arcade Press(string button, string click = "clickat")
+        {
+            DrawnItem item = Host.Screen.FirstOrDefault(i => i.Kind == "button" && i.Text.Replace('\n', ' ') == button);
+            if (item.Text == null) throw new Xunit.Sdk.XunitException("no button " + button + " on:\n" + Screen);
+            return Run(click + " " + (int)item.ScreenRect.center.x + " " + (int)item.ScreenRect.center.y);
+        }
+
+        public DrawnItem Item(string text) => Host.Screen.First(i => i.Text.Contains(text));
 
         public string Screen => string.Join("\n", Host.Screen.Select(i => i.Text));
         public bool Shows(string text) => Host.Screen.Any(i => i.Text.Contains(text, StringComparison.OrdinalIgnoreCase));
