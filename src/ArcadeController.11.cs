@@ -47,6 +47,11 @@ namespace Zenmeren.REPOArcade
                 for (int tileX = 0; tileX < _mines.Width; tileX++)
                 {
                     Rect tile = new Rect(startX + tileX * cell, startY + y * cell, cell - 1f, cell - 1f);
+                    // IMGUI calls this once per event, so a right-click is handled here instead of
+                    // by a button; e.Use() consumes the MouseDown so the same click does not also
+                    // reach the tile's button, drawn after this check. Revealed tiles are skipped,
+                    // so flags can only go on hidden tiles.
+                    Event e = Event.current; if (e.type == EventType.MouseDown && e.button == 1 && tile.Contains(e.mousePosition) && !_mines.IsRevealed(tileX, y)) { _mines.ToggleFlag(tileX, y); e.Use(); }
                     bool flagged = _mines.IsFlagged(tileX, y);
                     bool revealed = _mines.IsRevealed(tileX, y);
                     // Mines are shown only once the game is won or lost, and this check comes
@@ -75,11 +80,6 @@ namespace Zenmeren.REPOArcade
                         // halves the extra draw calls.
                         if ((tileX + y) % 2 == 0) DrawSparkle(new Vector2(tile.xMax - 3f, tile.y + 3f), 3f, new Color(1f,1f,1f,0.6f), Time.unscaledTime * 17f);
                     }
-                    // IMGUI calls this once per event, so a right-click is handled here instead of
-                    // by a button; e.Use() consumes the MouseDown so the same click does not also
-                    // reach a tile button drawn later in this pass. Revealed tiles are skipped, so
-                    // flags can only go on hidden tiles.
-                    Event e = Event.current; if (e.type == EventType.MouseDown && e.button == 1 && tile.Contains(e.mousePosition) && !_mines.IsRevealed(tileX, y)) { _mines.ToggleFlag(tileX, y); e.Use(); }
                 }
             }
         }

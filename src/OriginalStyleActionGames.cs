@@ -672,13 +672,13 @@ internal sealed class PongGame
         else if (_ballVelocityX > 0f && BallX >= 93.8f && BallX <= 96.5f && Mathf.Abs(BallY - AiY) <= 8f)
             BounceFromPaddle(AiY, false);
 
-        if (BallX < -1f)
+        if (BallX > 101f)
         {
             PlayerScore++;
             // The first side to reach 7 ends the match.
             if (PlayerScore >= 7) IsGameOver = true; else Serve(1);
         }
-        else if (BallX > 101f)
+        else if (BallX < -1f)
         {
             AiScore++;
             if (AiScore >= 7) IsGameOver = true; else Serve(-1);

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using ArcadeHost;
 using UnityEngine;
 using Xunit;
@@ -42,12 +43,32 @@ namespace REPOArcade.Tests
         }
 
         /// <summary>Clicks the button whose whole text is the given one (other items may contain it).</summary>
-        public Arcade Press(string button, string click = "clickat")
+        public Arcade Press(string button, string click = "clickat") => Run(ClickOn(button, click));
+
+        public string ClickOn(string button, string click = "clickat")
         {
             DrawnItem item = Host.Screen.FirstOrDefault(i => i.Kind == "button" && i.Text.Replace('\n', ' ') == button);
             if (item.Text == null) throw new Xunit.Sdk.XunitException("no button " + button + " on:\n" + Screen);
-            return Run(click + " " + (int)item.ScreenRect.center.x + " " + (int)item.ScreenRect.center.y);
+            return click + " " + (int)item.ScreenRect.center.x + " " + (int)item.ScreenRect.center.y;
         }
+
+        /// <summary>A game's own state, read to steer it as a player who sees the board would.</summary>
+        public T Game<T>(string field) => (T)typeof(ArcadeController).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Controller);
+
+        /// <summary>Runs the command that next() picks until done() holds; fails after max commands.</summary>
+        public Arcade Until(Func<bool> done, Func<string> next, int max = 5000)
+        {
+            for (int i = 0; !done(); i++)
+            {
+                if (i == max) throw new Xunit.Sdk.XunitException("gave up after " + max + " commands on:\n" + Screen);
+                Run(next());
+            }
+            return this;
+        }
+
+        /// <summary>Screen point of a cell on a board drawn at (x, y) of the content area with cells of the given size.</summary>
+        public static string At(float x, float y, float cell, int column, int row) =>
+            ((int)(118f + x + column * cell + cell / 2f)) + " " + ((int)(34f + y + row * cell + cell / 2f));
 
         public DrawnItem Item(string text) => Host.Screen.First(i => i.Text.Contains(text));
 
