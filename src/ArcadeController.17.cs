@@ -133,8 +133,8 @@ private void StartSpaceDefender()
             if (!_challengeActive && !_championshipActive && ArcadeKeyDown(KeyCode.R)) { StartDungeonDelver(); return; }
             // Moves and attacks are ignored while a cleared floor is pending.
             if (_dungeonDelver.FloorCleared) return;
-            if (ArcadeKeyDown(KeyCode.UpArrow)) _dungeonDelver.MovePlayer(Vector2Int.up);
-            else if (ArcadeKeyDown(KeyCode.DownArrow)) _dungeonDelver.MovePlayer(Vector2Int.down);
+            if (ArcadeKeyDown(KeyCode.UpArrow)) _dungeonDelver.MovePlayer(Vector2Int.down);
+            else if (ArcadeKeyDown(KeyCode.DownArrow)) _dungeonDelver.MovePlayer(Vector2Int.up);
             else if (ArcadeKeyDown(KeyCode.LeftArrow)) _dungeonDelver.MovePlayer(Vector2Int.left);
             else if (ArcadeKeyDown(KeyCode.RightArrow)) _dungeonDelver.MovePlayer(Vector2Int.right);
             else if (ArcadeKeyDown(KeyCode.Space)) _dungeonDelver.Attack();
