@@ -18,6 +18,7 @@ namespace REPOArcade.Tests
         public readonly string Folder;
         public readonly StringWriter Output = new StringWriter();
         public Host Host;
+        public int DungeonRuns = 1;
 
         public Arcade(string folder = null)
         {

@@ -43,7 +43,7 @@ namespace REPOArcade.Tests
             return Vector2Int.zero;
         }
 
-        private static string MineCell(MinesweeperGame mines, int x, int y)
+        internal static string MineCell(MinesweeperGame mines, int x, int y)
         {
             float cell = Mathf.Max(12f, Mathf.Min(35f, Mathf.Min(1032f / mines.Width, 592f / mines.Height)));
             return Arcade.At((1044f - cell * mines.Width) / 2f, 132f + Mathf.Max(0f, (592f - cell * mines.Height) / 2f), cell, x, y);

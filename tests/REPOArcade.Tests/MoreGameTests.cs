@@ -48,18 +48,7 @@ namespace REPOArcade.Tests
         {
             using var arcade = StartGame("DUNGEON DELVER");
             var dungeon = arcade.Game<DungeonDelverGame>("_dungeonDelver");
-            int runs = 1;
-            var cells = Enumerable.Range(0, 17 * 11).Select(i => new Vector2Int(i % 17, i / 17)).ToList();
-            string Explore()
-            {
-                if (dungeon.IsGameOver && runs++ > 0) return arcade.ClickOn("TRY AGAIN");
-                Vector2Int player = dungeon.Player;
-                if (Steps.Any(s => dungeon.IsMonster(player.x + s.x, player.y + s.y))) return "press Space";
-                Vector2Int goal = dungeon.TreasuresCollected >= dungeon.TreasureGoal ? dungeon.Exit
-                    : cells.Where(p => dungeon.IsTreasure(p.x, p.y)).OrderBy(p => Math.Abs(p.x - player.x) + Math.Abs(p.y - player.y)).First();
-                return "press " + Arrow(FirstStep(player, goal, p => !dungeon.IsWall(p.x, p.y)));
-            }
-            arcade.Until(() => dungeon.FloorsCleared >= 1, Explore, 20000);
+            arcade.Until(() => dungeon.FloorsCleared >= 1, () => Players.DungeonStep(arcade, false), 20000);
             Assert.True(arcade.Shows("FLOOR CLEARED!"));
             int gold = dungeon.Gold, maxHealth = dungeon.MaxHealth;
             if (gold >= 25) { arcade.Press("MAX HP +1  (25 G)"); Assert.Equal(maxHealth + 1, dungeon.MaxHealth); Assert.Equal(gold - 25, dungeon.Gold); }
@@ -67,17 +56,11 @@ namespace REPOArcade.Tests
             Assert.True(arcade.Shows("FLOOR: 2"));
             // A monster strikes the player who steps up beside it; with one health left that ends the run.
             typeof(DungeonDelverGame).GetProperty("Health").SetValue(dungeon, 1);
-            arcade.Until(() => dungeon.IsGameOver, () =>
-            {
-                if (dungeon.FloorCleared) return arcade.ClickOn("NEXT FLOOR  »");
-                Vector2Int step = cells.Where(p => dungeon.IsMonster(p.x, p.y)).Select(m => FirstStep(dungeon.Player, m, p => !dungeon.IsWall(p.x, p.y)))
-                    .FirstOrDefault(s => s != Vector2Int.zero);
-                return step == Vector2Int.zero ? Explore() : "press " + Arrow(step);
-            }, 20000);
+            arcade.Until(() => dungeon.IsGameOver, () => Players.DungeonStep(arcade, true), 20000);
             Assert.True(arcade.Shows("RUN OVER"), arcade.Screen);
             var stats = arcade.Stats();
             Assert.Equal(dungeon.Floor.ToString(), stats["BestDungeonFloor"]);
-            Assert.Equal(runs.ToString(), stats["GamesFinished"]);
+            Assert.Equal(arcade.DungeonRuns.ToString(), stats["GamesFinished"]);
         }
 
         [Fact]
@@ -170,40 +153,28 @@ namespace REPOArcade.Tests
             Assert.Equal(7, siege.AmmoRemaining);
         }
 
-        private static string Circle(Arcade arcade, int territory)
-        {
-            var items = arcade.Host.Screen.ToList();
-            int first = items.FindIndex(i => i.Text.StartsWith("GOLD  ")) + 1;
-            Vector2 center = items[first + 2 * territory].ScreenRect.center;
-            return "clickat " + (int)center.x + " " + (int)center.y;
-        }
-
         [Fact]
         public void CircleConquestRecruitsAttacksMovesCapturesAndTakesTheIronCrownToEndTheCampaign()
         {
             using var arcade = StartGame("CIRCLE CONQUEST");
             var conquest = arcade.Game<CircleConquestGame>("_circleConquest");
             var home = conquest.GetTerritory(0);
-            arcade.Run(Circle(arcade, 0)).Press("MILITIA +2");
+            arcade.Run(Players.CircleAt(arcade, 0)).Press("MILITIA +2");
             Assert.Equal(14, home.Militia);
             Assert.True(arcade.Shows("FOOD  44"));
-            arcade.Run(Circle(arcade, 2));
+            arcade.Run(Players.CircleAt(arcade, 2));
             Assert.True(conquest.GetTerritory(2).Owner == 1 || home.UnitCount < 21, conquest.Message);
-            arcade.Until(() => conquest.TerritoriesCaptured >= 1, () => Circle(arcade, conquest.GetTerritory(2).Owner == 1 ? 0 : 2), 20);
+            arcade.Until(() => conquest.TerritoriesCaptured >= 1, () => Players.CircleAt(arcade, conquest.GetTerritory(2).Owner == 1 ? 0 : 2), 20);
             Assert.True(arcade.Shows("CAPTURED 1"));
             int before = conquest.GetTerritory(2).UnitCount + home.UnitCount;
-            arcade.Press("ATTACK MODE").Run(Circle(arcade, 0), Circle(arcade, 2));
+            arcade.Press("ATTACK MODE").Run(Players.CircleAt(arcade, 0), Players.CircleAt(arcade, 2));
             Assert.True(arcade.Shows("MOVE MODE"));
             Assert.Equal(before, conquest.GetTerritory(2).UnitCount + home.UnitCount);
             Assert.StartsWith("Moved", conquest.Message);
-            arcade.Press("MOVE MODE").Press("SEND HALF");
+            arcade.Press("MOVE MODE");
             conquest.GetTerritory(2).Knights = 400;
-            foreach (int next in new[] { 6, 9, 13, 14 })
-            {
-                int from = Enumerable.Range(0, 15).Where(t => conquest.GetTerritory(t).Owner == 1 && CircleConquestGame.IsAdjacent(t, next)).OrderByDescending(t => conquest.GetTerritory(t).UnitCount).First();
-                arcade.Run(Circle(arcade, from), Circle(arcade, next));
-                Assert.Equal(1, conquest.GetTerritory(next).Owner);
-            }
+            Players.MarchOnTheCrown(arcade);
+            Assert.Equal(1, conquest.GetTerritory(14).Owner);
             Assert.True(conquest.IsGameOver && conquest.IsWon);
             var stats = arcade.Stats();
             Assert.Equal("1", stats["TotalCircleConquestBossesDefeated"]);
@@ -215,18 +186,9 @@ namespace REPOArcade.Tests
         {
             using var arcade = StartGame("SCRAP PUTT");
             var putt = arcade.Game<ScrapPuttGame>("_scrapPutt");
-            const float scale = 551f / 560f;
-            Vector2 Screen(Vector2 world) => new Vector2(118f + (1044f - 1000f * scale) / 2f + world.x * scale, 34f + 136f + (560f - world.y) * scale);
             for (int hole = 1; hole <= 2; hole++)
             {
-                arcade.Until(() => putt.IsHoleComplete, () =>
-                {
-                    if (!putt.CanShoot) return "wait 20";
-                    Vector2 toCup = putt.HolePosition - putt.BallPosition;
-                    float pull = Mathf.Min(ScrapPuttGame.MaxPullDistance, (0.72f * toCup.magnitude + 15f) / ScrapPuttGame.LaunchStrength);
-                    Vector2 ball = Screen(putt.BallPosition), release = Screen(putt.BallPosition - toCup.normalized * pull);
-                    return "drag " + (int)ball.x + " " + (int)ball.y + " " + (int)release.x + " " + (int)release.y;
-                }, 200);
+                arcade.Until(() => putt.IsHoleComplete, () => Players.PuttStep(arcade), 200);
                 Assert.True(putt.Strokes > 0);
                 Assert.Contains("Strokes " + putt.Strokes, arcade.Item("Course: ").Text);
                 Assert.Contains("Par " + putt.Par, arcade.Item("Course: ").Text);
