@@ -781,8 +781,8 @@ public sealed partial class ArcadeController : MonoBehaviour
 
     private void RefreshStyles()
     {
-        // Clears the cached styles so they are rebuilt with the currently equipped cosmetics the
-        // next time they are drawn.
+        // Clears the cached styles and rebuilds them at once with the currently equipped
+        // cosmetics, so a change made in the middle of a draw leaves no style missing.
         DestroyTextures();
         _stylesReady = false;
         _mineStyleCache = null;
@@ -803,6 +803,7 @@ public sealed partial class ArcadeController : MonoBehaviour
         _mergeTileStyle = null;
         _memoryTileStyle = null;
         _memoryHiddenStyle = null;
+        EnsureStyles();
     }
 
     /// <summary>

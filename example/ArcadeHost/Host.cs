@@ -13,6 +13,12 @@ using Event = UnityEngine.Event;
 
 namespace ArcadeHost
 {
+    /// <summary>A command line that the host cannot carry out.</summary>
+    public sealed class CommandException : Exception
+    {
+        public CommandException(string message) : base(message) { }
+    }
+
     public sealed class Host
     {
         private const float FrameSeconds = 1f / 60f;
@@ -77,6 +83,11 @@ namespace ArcadeHost
                     case "click": case "rclick": Click(Find(rest), words[0] == "rclick" ? 1 : 0); break;
                     case "clickat": case "rclickat": Click(new Vector2(Number(words[1]), Number(words[2])), words[0] == "rclickat" ? 1 : 0); break;
                     case "drag": Drag(new Vector2(Number(words[1]), Number(words[2])), new Vector2(Number(words[3]), Number(words[4]))); break;
+                    case "scroll":
+                        _mouse = new Vector2(Number(words[1]), Number(words[2]));
+                        Frame(events: new[] { new Event { type = EventType.ScrollWheel, delta = new Vector2(0f, Number(words[3])) } });
+                        Frame();
+                        break;
                     case "wait": for (int i = 0; i < Number(words[1]); i++) Frame(); break;
                     case "pad": Pad(words[1].ToUpperInvariant()); break;
                     case "stick":
@@ -86,10 +97,10 @@ namespace ArcadeHost
                         break;
                     case "focus": Focus(words[1] == "on"); Frame(); break;
                     case "screen": foreach (DrawnItem item in _screen) _output.WriteLine(item); break;
-                    default: throw new ArgumentException("unknown command");
+                    default: throw new CommandException("unknown command");
                 }
             }
-            catch (Exception ex) when (ex is ArgumentException || ex is FormatException || ex is IndexOutOfRangeException)
+            catch (Exception ex) when (ex is CommandException || ex is FormatException || ex is IndexOutOfRangeException && ex.TargetSite.DeclaringType == typeof(Host))
             {
                 _output.WriteLine("error: " + line.Trim() + ": " + ex.Message);
             }
@@ -100,7 +111,7 @@ namespace ArcadeHost
 
         private static KeyCode ParseKey(string name)
         {
-            if (!Enum.TryParse(name, true, out KeyCode key)) throw new ArgumentException("no key named " + name);
+            if (!Enum.TryParse(name, true, out KeyCode key)) throw new CommandException("no key named " + name);
             return key;
         }
 
@@ -108,7 +119,7 @@ namespace ArcadeHost
         {
             foreach (DrawnItem item in _screen)
                 if (item.Text.Replace('\n', ' ').IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0) return item.ScreenRect.center;
-            throw new ArgumentException("nothing on the screen reads " + text);
+            throw new CommandException("nothing on the screen reads " + text);
         }
 
         private void Key(KeyCode key, int frames)
@@ -141,7 +152,7 @@ namespace ArcadeHost
 
         private void Pad(string button)
         {
-            KeyCode key = button == "A" ? KeyCode.JoystickButton0 : button == "B" ? KeyCode.JoystickButton1 : button == "START" ? KeyCode.JoystickButton7 : throw new ArgumentException("no pad button " + button);
+            KeyCode key = button == "A" ? KeyCode.JoystickButton0 : button == "B" ? KeyCode.JoystickButton1 : button == "START" ? KeyCode.JoystickButton7 : throw new CommandException("no pad button " + button);
             _gamepad = true;
             Frame(down: key, held: key);
             Frame();

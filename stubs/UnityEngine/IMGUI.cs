@@ -8,7 +8,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum EventType { MouseDown = 0, MouseUp = 1, MouseDrag = 3, KeyDown = 4, Repaint = 7, Layout = 8, Used = 12 }
+    public enum EventType { MouseDown = 0, MouseUp = 1, MouseDrag = 3, KeyDown = 4, ScrollWheel = 6, Repaint = 7, Layout = 8, Used = 12 }
     public enum FocusType { Keyboard = 1, Passive = 2 }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
@@ -20,6 +20,8 @@ namespace UnityEngine
         public int button;
         public KeyCode keyCode;
         public char character;
+        /// <summary>For ScrollWheel, the lines scrolled; positive scrolls down.</summary>
+        public Vector2 delta;
         /// <summary>The pointer in screen coordinates; mousePosition is the same point in the current area's.</summary>
         public Vector2 screenMousePosition;
         public Vector2 mousePosition
@@ -125,6 +127,12 @@ namespace UnityEngine
 
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect)
         {
+            Event e = Event.current;
+            if (e != null && e.type == EventType.ScrollWheel && Hit(position, e))
+            {
+                scrollPosition.y = Mathf.Clamp(scrollPosition.y + e.delta.y * 20f, 0f, Mathf.Max(0f, viewRect.height - position.height));
+                e.Use();
+            }
             PushClip(position, scrollPosition);
             return scrollPosition;
         }
