@@ -81,6 +81,18 @@ namespace REPOArcade.Tests
             Assert.True(arcade.Shows("ARCADE LEVEL UP! Level 2 reached."));
         }
 
+        [Theory]
+        [InlineData(234, "ARCADE LEVEL 2  •  234 total XP", "134 / 135 XP to next level")]
+        [InlineData(235, "ARCADE LEVEL 3  •  235 total XP", "0 / 170 XP to next level")]
+        public void TheLevelIsWorkedOutFromTheSavedXpAtEachThreshold(int xp, string level, string progress)
+        {
+            using var arcade = new Arcade();
+            System.IO.File.WriteAllLines(arcade.StatsPath, new[] { "ArcadeXp=" + xp });
+            arcade.Restart().Run("press F8");
+            Assert.True(arcade.Shows(level), arcade.Screen);
+            Assert.True(arcade.Shows(progress));
+        }
+
         [Fact]
         public void HowToPlayListsEachGamesControls()
         {

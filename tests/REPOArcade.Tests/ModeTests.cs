@@ -56,12 +56,14 @@ namespace REPOArcade.Tests
             Assert.False(arcade.Game<bool>("_challengeActive"));
         }
 
-        [Fact]
-        public void DailyChallengePlaysTodaysSeededSequenceOnceAndExtendsTheStreak()
+        [Theory]
+        [InlineData(1, 4)]
+        [InlineData(2, 1)]
+        public void DailyChallengePlaysTodaysSeededSequenceOnceAndExtendsOrRestartsTheStreak(int daysSinceLastRun, int streak)
         {
             using var arcade = new Arcade();
-            string yesterday = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
-            System.IO.File.WriteAllLines(arcade.StatsPath, new[] { "DailyLastCompletedDate=" + yesterday, "DailyCurrentStreak=3", "DailyBestStreak=3", "DailyRunsCompleted=3" });
+            string last = DateTime.Today.AddDays(-daysSinceLastRun).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+            System.IO.File.WriteAllLines(arcade.StatsPath, new[] { "DailyLastCompletedDate=" + last, "DailyCurrentStreak=3", "DailyBestStreak=3", "DailyRunsCompleted=3" });
             arcade.Restart().Run("press F8", "click DAILY CHALLENGE");
             string[] sequence = Enumerable.Range(1, 3).Select(n => arcade.Item(n + ".  ").Text.Substring(4)).ToArray();
             arcade.Press("START TODAY'S CHALLENGE");
@@ -69,12 +71,12 @@ namespace REPOArcade.Tests
             Assert.Equal(sequence, arcade.Host.Screen.Where(i => i.Text.StartsWith("Round ")).Select(i => i.Text.Split(" • ")[1]));
             var stats = arcade.Stats();
             Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), stats["DailyLastCompletedDate"]);
-            Assert.Equal("4", stats["DailyCurrentStreak"]);
-            Assert.Equal("4", stats["DailyBestStreak"]);
+            Assert.Equal(streak.ToString(), stats["DailyCurrentStreak"]);
+            Assert.Equal(Math.Max(3, streak).ToString(), stats["DailyBestStreak"]);
             Assert.Contains("daily_first", stats["UnlockedAchievements"]);
             arcade.Press("VIEW DAILY RESULTS");
             Assert.True(arcade.Shows("TODAY'S REWARD ALREADY CLAIMED"));
-            Assert.True(arcade.Shows("Completed: 4 • Best score: " + stats["DailyBestScore"] + " • Current streak: 4"));
+            Assert.True(arcade.Shows("Completed: 4 • Best score: " + stats["DailyBestScore"] + " • Current streak: " + streak));
             Assert.False(arcade.Shows("START TODAY'S CHALLENGE"));
         }
 

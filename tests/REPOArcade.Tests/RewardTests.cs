@@ -22,7 +22,8 @@ namespace REPOArcade.Tests
             using var arcade = new Arcade();
             arcade.Run("press F8", "click SNAKE", "hold RightArrow 200");
             for (int i = 1; i < 3; i++) arcade.Press("NEW GAME").Run("hold RightArrow 200");
-            arcade.Press("BACK").Run("click CONTRACTS Daily");
+            arcade.Press("BACK").Run("click CONTRACTS Daily").Run(arcade.ClickOn("IN PROGRESS"));
+            Assert.Equal("0", arcade.Stats()["TotalContractsCompleted"]);
             Assert.True(arcade.Shows("3/3"));
             Assert.True(arcade.Shows("3/12"));
             int tickets = int.Parse(arcade.Stats()["Tickets"]), xp = int.Parse(arcade.Stats()["ArcadeXp"]);
