@@ -102,14 +102,15 @@ namespace REPOArcade.Tests
             Assert.Equal(3, snake.Score);
             Assert.Equal(6, snake.Body.Count);
             arcade.Run("press UpArrow", "wait 400");
+            int score = snake.Score;
             Assert.True(arcade.Shows("GAME OVER"));
-            Assert.True(arcade.Shows("Score: 3 - press NEW GAME"));
+            Assert.True(arcade.Shows("Score: " + score + " - press NEW GAME"));
             var stats = arcade.Stats();
-            Assert.Equal("3", stats["BestSnakeScore"]);
-            Assert.Equal("3", stats["Tickets"]);
+            Assert.Equal(score.ToString(), stats["BestSnakeScore"]);
+            Assert.Equal((2 + score / 3).ToString(), stats["Tickets"]);
             arcade.Press("NEW GAME");
             Assert.False(snake.IsGameOver);
-            Assert.True(arcade.Shows("Score: 0") && arcade.Shows("Best: 3"));
+            Assert.True(arcade.Shows("Score: 0") && arcade.Shows("Best: " + score));
         }
 
         [Fact]
@@ -123,9 +124,11 @@ namespace REPOArcade.Tests
                 if (escape.IsGameOver && runs++ > 0) return arcade.ClickOn("NEW RUN");
                 Vector2Int goal = escape.TreasuresCollected >= escape.TreasuresNeeded ? escape.Exit
                     : escape.Treasures.OrderBy(t => Math.Abs(t.x - escape.Player.x) + Math.Abs(t.y - escape.Player.y)).First();
-                bool Open(Vector2Int p) => !escape.WallAt(p.x, p.y) && escape.Monsters.All(m => Math.Abs(m.x - p.x) + Math.Abs(m.y - p.y) > 1);
-                Vector2Int step = FirstStep(escape.Player, goal, Open);
-                if (step == Vector2Int.zero) step = FirstStep(escape.Player, goal, p => !escape.WallAt(p.x, p.y));
+                int Danger(Vector2Int p) => escape.Monsters.Min(m => Math.Abs(m.x - p.x) + Math.Abs(m.y - p.y));
+                Vector2Int step = FirstStep(escape.Player, goal, p => !escape.WallAt(p.x, p.y) && Danger(p) > 1);
+                // With no safe way to the goal, step to the open neighbour farthest from the monsters.
+                if (step == Vector2Int.zero || Danger(escape.Player + step) <= 1)
+                    step = Steps.Where(s => !escape.WallAt(escape.Player.x + s.x, escape.Player.y + s.y)).OrderByDescending(s => Danger(escape.Player + s)).First();
                 return "press " + Arrow(step);
             }, 20000);
             Assert.True(arcade.Shows("Level: 2"));

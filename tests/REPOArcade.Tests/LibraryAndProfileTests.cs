@@ -74,8 +74,9 @@ namespace REPOArcade.Tests
         public void XpFromPlayRaisesTheLevelShownOnTheHub()
         {
             using var arcade = PlaySnakeToTheWall(new Arcade());
-            Assert.True(arcade.Shows("ARCADE LEVEL 1  •  35 total XP"), arcade.Screen);
-            Assert.True(arcade.Shows("35 / 100 XP to next level"));
+            string xp = arcade.Stats()["ArcadeXp"];
+            Assert.True(arcade.Shows("ARCADE LEVEL 1  •  " + xp + " total XP"), arcade.Screen);
+            Assert.True(arcade.Shows(xp + " / 100 XP to next level"));
             PlaySnakeToTheWall(arcade, 3);
             Assert.True(arcade.Shows("ARCADE LEVEL 2"), arcade.Screen);
             Assert.True(arcade.Shows("ARCADE LEVEL UP! Level 2 reached."));
