@@ -26,7 +26,7 @@ namespace ArcadeHost
         private List<DrawnItem> _screen = new List<DrawnItem>();
         private Vector2 _mouse;
         private bool _gamepad;
-        public MonoBehaviour Plugin { get; private set; }
+        private MonoBehaviour _plugin;
 
         public Host(TextWriter output) { _output = output; }
 
@@ -51,7 +51,7 @@ namespace ArcadeHost
             Type type = plugin.GetTypes().First(t => t.GetCustomAttribute<BepInPlugin>() != null);
             var gameObject = new GameObject(type.FullName);
             MethodInfo add = typeof(GameObject).GetMethod(nameof(GameObject.AddComponent)).MakeGenericMethod(type);
-            try { Plugin = (MonoBehaviour)add.Invoke(gameObject, null); }
+            try { _plugin = (MonoBehaviour)add.Invoke(gameObject, null); }
             catch (TargetInvocationException ex) { throw ex.InnerException; }
             Focus(true);
             Frame();
@@ -59,7 +59,7 @@ namespace ArcadeHost
 
         public void Stop()
         {
-            Plugin.SendMessage("OnDestroy");
+            _plugin.SendMessage("OnDestroy");
             GameObject.All.Clear();
         }
 
@@ -68,10 +68,10 @@ namespace ArcadeHost
         {
             string[] words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0 || words[0].StartsWith("#")) return true;
-            string rest = line.Trim().Substring(words[0].Length).Trim();
+            string command = words[0].ToLowerInvariant(), rest = line.Trim().Substring(words[0].Length).Trim();
             try
             {
-                switch (words[0].ToLowerInvariant())
+                switch (command)
                 {
                     case "quit": return false;
                     case "press": Key(ParseKey(words[1]), 1); break;
@@ -80,8 +80,8 @@ namespace ArcadeHost
                         Frame(events: rest.Select(c => new Event { type = EventType.KeyDown, character = c }).ToArray());
                         Frame();
                         break;
-                    case "click": case "rclick": Click(Find(rest), words[0] == "rclick" ? 1 : 0); break;
-                    case "clickat": case "rclickat": Click(new Vector2(Number(words[1]), Number(words[2])), words[0] == "rclickat" ? 1 : 0); break;
+                    case "click": case "rclick": Click(Find(rest), command == "rclick" ? 1 : 0); break;
+                    case "clickat": case "rclickat": Click(new Vector2(Number(words[1]), Number(words[2])), command == "rclickat" ? 1 : 0); break;
                     case "drag": Drag(new Vector2(Number(words[1]), Number(words[2])), new Vector2(Number(words[3]), Number(words[4]))); break;
                     case "scroll":
                         _mouse = new Vector2(Number(words[1]), Number(words[2]));
