@@ -71,6 +71,17 @@ namespace REPOArcade.Tests
         public static string At(float x, float y, float cell, int column, int row) =>
             ((int)(118f + x + column * cell + cell / 2f)) + " " + ((int)(34f + y + row * cell + cell / 2f));
 
+        /// <summary>The text drawn right after the item that reads label, as a stat card shows its value.</summary>
+        public string After(string label) => Host.Screen.SkipWhile(i => i.Text != label).Skip(1).First().Text;
+
+        /// <summary>A fresh game folder whose stats file holds these lines, started anew.</summary>
+        public static Arcade WithStats(params string[] lines)
+        {
+            var arcade = new Arcade();
+            File.WriteAllLines(arcade.StatsPath, lines);
+            return arcade.Restart();
+        }
+
         public DrawnItem Item(string text) => Host.Screen.First(i => i.Text.Contains(text));
 
         public string Screen => string.Join("\n", Host.Screen.Select(i => i.Text));

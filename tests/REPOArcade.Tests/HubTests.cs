@@ -73,11 +73,9 @@ namespace REPOArcade.Tests
             using var arcade = new Arcade();
             arcade.Run("press F8", "click SNAKE", "hold RightArrow 200").Press("BACK");
             Assert.True(arcade.Shows("YOUR ARCADE HUB"));
-            var items = arcade.Host.Screen;
-            string After(string label) => items.SkipWhile(i => i.Text != label).Skip(1).First().Text;
-            Assert.Equal("1", After("GAMES FINISHED"));
-            Assert.Equal("1 / 43", After("ACHIEVEMENTS"));
-            Assert.Equal(arcade.Stats()["Tickets"], After("TICKETS"));
+            Assert.Equal("1", arcade.After("GAMES FINISHED"));
+            Assert.Equal("1 / 43", arcade.After("ACHIEVEMENTS"));
+            Assert.Equal(arcade.Stats()["Tickets"], arcade.After("TICKETS"));
         }
 
         [Fact]

@@ -62,11 +62,9 @@ namespace REPOArcade.Tests
         {
             using var arcade = PlaySnakeToTheWall(new Arcade(), 2);
             arcade.Press("STATISTICS");
-            var items = arcade.Host.Screen;
-            string After(string label) => items.SkipWhile(i => i.Text != label).Skip(1).First().Text;
-            Assert.Equal("2", After("GAMES STARTED"));
-            Assert.Equal("2", After("RUNS FINISHED"));
-            Assert.Equal(arcade.Stats()["BestSnakeScore"], After("SNAKE BEST SCORE"));
+            Assert.Equal("2", arcade.After("GAMES STARTED"));
+            Assert.Equal("2", arcade.After("RUNS FINISHED"));
+            Assert.Equal(arcade.Stats()["BestSnakeScore"], arcade.After("SNAKE BEST SCORE"));
             Assert.Contains("Snake 2", arcade.Item("Game starts:").Text);
         }
 
@@ -87,9 +85,8 @@ namespace REPOArcade.Tests
         [InlineData(235, "ARCADE LEVEL 3  •  235 total XP", "0 / 170 XP to next level")]
         public void TheLevelIsWorkedOutFromTheSavedXpAtEachThreshold(int xp, string level, string progress)
         {
-            using var arcade = new Arcade();
-            System.IO.File.WriteAllLines(arcade.StatsPath, new[] { "ArcadeXp=" + xp });
-            arcade.Restart().Run("press F8");
+            using var arcade = Arcade.WithStats("ArcadeXp=" + xp);
+            arcade.Run("press F8");
             Assert.True(arcade.Shows(level), arcade.Screen);
             Assert.True(arcade.Shows(progress));
         }

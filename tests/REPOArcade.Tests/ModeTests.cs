@@ -61,10 +61,9 @@ namespace REPOArcade.Tests
         [InlineData(2, 1)]
         public void DailyChallengePlaysTodaysSeededSequenceOnceAndExtendsOrRestartsTheStreak(int daysSinceLastRun, int streak)
         {
-            using var arcade = new Arcade();
             string last = DateTime.Today.AddDays(-daysSinceLastRun).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
-            System.IO.File.WriteAllLines(arcade.StatsPath, new[] { "DailyLastCompletedDate=" + last, "DailyCurrentStreak=3", "DailyBestStreak=3", "DailyRunsCompleted=3" });
-            arcade.Restart().Run("press F8", "click DAILY CHALLENGE");
+            using var arcade = Arcade.WithStats("DailyLastCompletedDate=" + last, "DailyCurrentStreak=3", "DailyBestStreak=3", "DailyRunsCompleted=3");
+            arcade.Run("press F8", "click DAILY CHALLENGE");
             string[] sequence = Enumerable.Range(1, 3).Select(n => arcade.Item(n + ".  ").Text.Substring(4)).ToArray();
             arcade.Press("START TODAY'S CHALLENGE");
             Rounds(arcade, 3);

@@ -19,7 +19,7 @@ namespace REPOArcade.Tests
             Assert.True(arcade.Shows("OPEN ARCADE"));
             arcade.Run("press F8");
             Assert.True(arcade.Shows("R.E.P.O. ARCADE"));
-            Assert.Contains("77", arcade.Host.Screen.SkipWhile(i => i.Text != "TICKETS").Skip(1).First().Text);
+            Assert.Contains("77", arcade.After("TICKETS"));
         }
     }
 }

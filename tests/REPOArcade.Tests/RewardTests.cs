@@ -9,13 +9,6 @@ namespace REPOArcade.Tests
     /// <summary>Contracts and the Prize Room.</summary>
     public class RewardTests
     {
-        private static Arcade WithStats(params string[] lines)
-        {
-            var arcade = new Arcade();
-            File.WriteAllLines(arcade.StatsPath, lines);
-            return arcade.Restart();
-        }
-
         [Fact]
         public void ContractsTrackGamesFromPlayAndClaimPaysTicketsAndXpOnce()
         {
@@ -42,7 +35,7 @@ namespace REPOArcade.Tests
         public void ContractPeriodsRollOverByDateAndWeek()
         {
             string lastWeek = DateTime.Today.AddDays(-7).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
-            using var arcade = WithStats("ContractDailyDate=" + lastWeek, "DailyContractGamesFinished=3", "DailyGamesContractClaimed=1",
+            using var arcade = Arcade.WithStats("ContractDailyDate=" + lastWeek, "DailyContractGamesFinished=3", "DailyGamesContractClaimed=1",
                 "DailyContractTurboDistance=500", "ContractWeekKey=" + lastWeek, "WeeklyContractGamesFinished=12", "WeeklyContractClaimed=1");
             arcade.Run("press F8", "click CONTRACTS Daily");
             Assert.Equal(4, arcade.Host.Screen.Count(i => i.Text == "IN PROGRESS"));
@@ -55,7 +48,7 @@ namespace REPOArcade.Tests
         [Fact]
         public void PrizeRoomBuysWithTicketsEquipsAThemeBoardAndEffectAndRebuildsTheStyles()
         {
-            using var arcade = WithStats("Tickets=300");
+            using var arcade = Arcade.WithStats("Tickets=300");
             arcade.Run("press F8", "click PRIZE ROOM").Press("BOARDS");
             Assert.DoesNotContain(arcade.Host.Screen, i => i.Text.Contains("·  Theme"));
             arcade.Press("BUY 25");
@@ -81,7 +74,7 @@ namespace REPOArcade.Tests
         [Fact]
         public void PrizeRoomRefusesTooFewTicketsAndKeepsTheCreatorVaultLocked()
         {
-            using var arcade = WithStats("Tickets=30", "SelectedTheme=sovereign_eclipse_theme");
+            using var arcade = Arcade.WithStats("Tickets=30", "SelectedTheme=sovereign_eclipse_theme");
             arcade.Run("press F8", "click PRIZE ROOM");
             Assert.True(arcade.Shows("Equipped: Classic Arcade"));
             arcade.Press("BUY 40");
@@ -98,7 +91,7 @@ namespace REPOArcade.Tests
         [Fact]
         public void CollectionCatalogueCountsTheSetAndCompletingItPaysTheBonusOnce()
         {
-            using var arcade = WithStats("Tickets=1000");
+            using var arcade = Arcade.WithStats("Tickets=1000");
             arcade.Run("press F8", "click PRIZE ROOM").Press("COLLECTIONS");
             Assert.True(arcade.Shows("Progress: 0/4  •  Completion: +220 tickets, +120 XP"));
             arcade.Run(arcade.ClickOn("VIEW ITEMS"));

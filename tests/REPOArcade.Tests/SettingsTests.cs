@@ -77,7 +77,7 @@ namespace REPOArcade.Tests
             Assert.Equal("0", arcade.Stats()["GamesFinished"]);
             Assert.True(File.Exists(arcade.StatsPath + ".pre-restore.bak"));
             arcade.Press("BACK");
-            Assert.Equal("0", arcade.Host.Screen.SkipWhile(i => i.Text != "GAMES FINISHED").Skip(1).First().Text);
+            Assert.Equal("0", arcade.After("GAMES FINISHED"));
         }
 
         [Fact]
@@ -90,7 +90,7 @@ namespace REPOArcade.Tests
             Assert.True(arcade.Shows("OPEN ARCADE  [Home]"));
             arcade.Run("press Home");
             Assert.True(arcade.Shows("ACHIEVEMENT UNLOCKED: First Steps"), arcade.Screen);
-            Assert.Equal(before["Tickets"], arcade.Host.Screen.SkipWhile(i => i.Text != "TICKETS").Skip(1).First().Text);
+            Assert.Equal(before["Tickets"], arcade.After("TICKETS"));
             Assert.True(arcade.Shows("Best score: " + before["BestSnakeScore"]));
             arcade.Press("SETTINGS");
             Assert.True(arcade.Shows("HIGH CONTRAST: ON"));
