@@ -119,6 +119,7 @@ namespace Zenmeren.REPOArcade
         private Vector2 _prizeScrollPosition = Vector2.zero;
         private Vector2 _libraryScrollPosition = Vector2.zero;
         private Vector2 _achievementScrollPosition = Vector2.zero;
+        private Vector2 _helpScrollPosition = Vector2.zero;
         private string _libraryCategory = "ALL";
         private string _librarySearch = string.Empty;
         private string _achievementFilter = "ALL";

@@ -374,15 +374,21 @@ namespace Zenmeren.REPOArcade
                 "Library: use Puzzle, Action, or Survival filters and search by name. Prize Room has category and ownership filters; Achievements can show all, unlocked, or locked awards.",
                 "Local saves: BepInEx/config/REPOArcade.stats. Client-side only; this overlay does not pause the multiplayer world."
             };
-            float y = 112f;
+            Rect viewport = new Rect(0f, 112f, width, Mathf.Max(80f, height - 112f));
+            float contentWidth = width - 18f;
+            // The content is at least as tall as the viewport, so the list scrolls only when the
+            // lines run past the window.
+            _helpScrollPosition = GUI.BeginScrollView(viewport, _helpScrollPosition, new Rect(0f, 0f, contentWidth, Mathf.Max(viewport.height, lines.Length * 61f)));
+            float y = 0f;
             // Every help line gets a fixed 54px panel on a 61px pitch, and the height is not
             // adjusted for line length.
             for (int i = 0; i < lines.Length; i++)
             {
-                GUI.Box(new Rect(0f, y, width, 54f), GUIContent.none, _panelStyle);
-                GUI.Label(new Rect(12f, y + 6f, width - 24f, 43f), lines[i], _mutedStyle);
+                GUI.Box(new Rect(0f, y, contentWidth, 54f), GUIContent.none, _panelStyle);
+                GUI.Label(new Rect(12f, y + 6f, contentWidth - 24f, 43f), lines[i], _mutedStyle);
                 y += 61f;
             }
+            GUI.EndScrollView();
         }
 
         private void CycleToggleKey(int direction)

@@ -98,6 +98,9 @@ namespace REPOArcade.Tests
             arcade.Run("press F8").Press("HOW TO PLAY");
             Assert.True(arcade.Shows("Minesweeper: left click reveals; right click flags."));
             Assert.True(arcade.Shows("Scrap Putt: drag backward from the ball"));
+            Assert.False(arcade.Shows("Local saves:"));
+            arcade.Run("scroll 640 500 20");
+            Assert.True(arcade.Shows("Local saves: BepInEx/config/REPOArcade.stats."), arcade.Screen);
         }
     }
 }
