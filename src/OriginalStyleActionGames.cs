@@ -437,9 +437,9 @@ internal sealed class SnakeGame
     public void RequestDirection(Vector2Int direction)
     {
         if (direction == Vector2Int.zero) return;
-        // A direct reversal is ignored, because the snake would turn into its own neck. Only the
-        // last request before a step counts.
-        if (direction.x == -_direction.x && direction.y == -_direction.y) return;
+        // A turn into the neck (the cell next to the head) is ignored, even after another turn
+        // earlier in the same step. Only the last request before a step counts.
+        if (Body[0] + direction == Body[1]) return;
         _direction = direction;
     }
 
