@@ -176,6 +176,7 @@ public sealed partial class ArcadeController : MonoBehaviour
             case "merge": return "Number Merge";
             case "blockdrop": return "Block Drop";
             case "space": return "Space Defender";
+            case "memory": return "Memory Match";
             case "dungeon": return "Dungeon Delver";
             case "mole": return "Whack-a-Mole";
             case "turbo": return "Turbo Run";

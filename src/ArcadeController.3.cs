@@ -22,9 +22,9 @@ namespace Zenmeren.REPOArcade {
             float cardGap = 12f;
             float cardWidth = (width - cardGap) / 2f;
             DrawLibraryCard(new Rect(0f, 129f, cardWidth, 70f), "PLAY GAMES", "Browse all 16 games by category", "Puzzle • Action • Survival • Strategy • Sports", () => { _view = ArcadeView.GamesLibrary; });
-            // This entry clears the daily flag so the challenge screen opens in plain mode, not in
-            // a daily run left from before.
-            DrawLibraryCard(new Rect(cardWidth + cardGap, 129f, cardWidth, 70f), "CHALLENGE MODE", "Three-round runs with escalating rewards", ChallengeSummary(), () => { _challengeIsDaily = false; _view = ArcadeView.ChallengeMode; });
+            // This entry clears the daily and weekly flags so the challenge screen opens in plain
+            // mode, not in a daily or weekly run left from before.
+            DrawLibraryCard(new Rect(cardWidth + cardGap, 129f, cardWidth, 70f), "CHALLENGE MODE", "Three-round runs with escalating rewards", ChallengeSummary(), () => { _challengeIsDaily = false; _challengeIsWeekly = false; _view = ArcadeView.ChallengeMode; });
             DrawLibraryCard(new Rect(0f, 207f, cardWidth, 70f), "DAILY CHALLENGE", "A date-seeded sequence with local records", "Streak: " + _dailyCurrentStreak + " • Runs: " + _dailyRunsCompleted, () => { _view = ArcadeView.DailyChallenge; });
             DrawLibraryCard(new Rect(cardWidth + cardGap, 207f, cardWidth, 70f), "PRIZE ROOM", "Animated themes, boards, and effects", "Owned: " + CountUnlockedCosmetics() + "/" + CountPublicCosmetics() + " • Tickets: " + _tickets, () => { _view = ArcadeView.PrizeRoom; });
 

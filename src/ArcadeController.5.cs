@@ -185,9 +185,10 @@ namespace Zenmeren.REPOArcade
         float y = 369f;
         for (int i = 0; i < _championshipDeck.Count; i++)
         {
-            // Stage is 1-based and deck indices are 0-based, hence i + 1. When no run is active,
-            // every entry below the stage reads FINISHED and the rest read UP NEXT.
-            string status = _championshipActive && i + 1 == _championshipStage ? (_championshipAwaitingNext ? "ROUND COMPLETE" : "PLAYING NOW") : (i + 1 < _championshipStage ? "FINISHED" : "UP NEXT");
+            // Stage is 1-based and deck indices are 0-based, hence i + 1. Otherwise every round
+            // with a recorded result reads FINISHED, the last one of a completed run included,
+            // and the rest read UP NEXT.
+            string status = _championshipActive && i + 1 == _championshipStage ? (_championshipAwaitingNext ? "ROUND COMPLETE" : "PLAYING NOW") : (i < _championshipResults.Count ? "FINISHED" : "UP NEXT");
             GUI.Box(new Rect(0f, y, width, 36f), GUIContent.none, _panelStyle);
             GUI.Label(new Rect(12f, y + 6f, width * 0.55f, 24f), (i + 1) + ".  " + GetChallengeGameName(_championshipDeck[i]), _bodyStyle);
             GUI.Label(new Rect(width * 0.6f, y + 6f, width * 0.37f, 24f), status, _mutedStyle);

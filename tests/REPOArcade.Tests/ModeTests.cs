@@ -96,15 +96,21 @@ namespace REPOArcade.Tests
             Assert.Equal(wins.ToString(), stats["WeeklyGauntletBestWins"]);
             arcade.Press("BACK");
             Assert.True(arcade.Shows("Completed this week: YES • Runs: 1"), arcade.Screen);
+            arcade.Press("BACK").Run("click CHALLENGE MODE");
+            Assert.True(arcade.Shows("ARCADE CHALLENGE MODE"), arcade.Screen);
         }
 
         [Fact]
         public void ChampionshipPlaysFiveRoundsAcrossCategoriesAndAwardsAMedal()
         {
             using var arcade = new Arcade();
-            arcade.Run("press F8").Press("CHAMPIONSHIP").Press("START CHAMPIONSHIP");
+            arcade.Run("press F8").Press("CHAMPIONSHIP");
+            // This seed draws Tower Defense, Scrapshot Siege, Turbo Run, Dungeon Delver and Memory Match.
+            typeof(ArcadeController).GetField("_challengeRng", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(arcade.Controller, new Random(4));
+            arcade.Press("START CHAMPIONSHIP");
             var deck = arcade.Game<System.Collections.Generic.List<string>>("_championshipDeck");
             Assert.Equal(5, deck.Distinct().Count());
+            Assert.Equal("memory", deck[4]);
             for (int round = 1; round <= 5; round++)
             {
                 arcade.FinishGame();
@@ -115,6 +121,9 @@ namespace REPOArcade.Tests
             int wins = arcade.Game<int>("_championshipWins");
             string medal = wins >= 5 ? "MASTER" : wins >= 4 ? "GOLD" : wins >= 3 ? "SILVER" : "BRONZE";
             Assert.True(arcade.Shows("CHAMPIONSHIP COMPLETE • " + medal + " MEDAL • " + wins + "/5 round wins"), arcade.Screen);
+            Assert.Equal(5, arcade.Host.Screen.Count(i => i.Text == "FINISHED"));
+            Assert.False(arcade.Shows("UP NEXT") || arcade.Shows("Arcade Game"), arcade.Screen);
+            Assert.True(arcade.Shows("5.  Memory Match"), arcade.Screen);
             var stats = arcade.Stats();
             Assert.Equal("1", stats["ChampionshipsCompleted"]);
             Assert.Equal(wins.ToString(), stats["ChampionshipBestWins"]);
