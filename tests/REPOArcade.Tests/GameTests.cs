@@ -176,9 +176,7 @@ namespace REPOArcade.Tests
             var merge = arcade.Game<NumberMergeGame>("_numberMerge");
             int Tiles() => Enumerable.Range(0, 16).Count(i => merge.GetCell(i % 4, i / 4) != 0);
             Assert.Equal(2, Tiles());
-            string[] keys = { "press LeftArrow", "press DownArrow", "press RightArrow", "press UpArrow" };
-            int turn = 0;
-            arcade.Until(() => merge.IsGameOver, () => keys[turn++ % 4]);
+            arcade.SlideUntil(() => merge.IsGameOver);
             Assert.True(arcade.Shows("NO MORE MOVES"));
             Assert.Equal(16, Tiles());
             Assert.Equal(merge.Score.ToString(), arcade.Stats()["BestMergeScore"]);

@@ -53,6 +53,14 @@ namespace REPOArcade.Tests
             }, 40);
         }
 
+        /// <summary>Slides Number Merge's tiles left, down, right and up in turn until done() holds.</summary>
+        public static Arcade SlideUntil(this Arcade arcade, Func<bool> done)
+        {
+            int turn = 0;
+            string[] keys = { "press LeftArrow", "press DownArrow", "press RightArrow", "press UpArrow" };
+            return arcade.Until(done, () => keys[turn++ % 4]);
+        }
+
         public static Arcade FinishGame(this Arcade arcade)
         {
             var view = arcade.Game<ArcadeView>("_view");
@@ -65,10 +73,7 @@ namespace REPOArcade.Tests
                     Vector2Int mine = Enumerable.Range(0, mines.Width * mines.Height).Select(i => new Vector2Int(i % mines.Width, i / mines.Width)).First(p => mines.IsMine(p.x, p.y));
                     return arcade.Run("clickat " + MineCell(mines, mine.x, mine.y));
                 case ArcadeView.Snake: return arcade.Until(Done, () => "hold RightArrow 30");
-                case ArcadeView.NumberMerge:
-                    int turn = 0;
-                    string[] keys = { "press LeftArrow", "press DownArrow", "press RightArrow", "press UpArrow" };
-                    return arcade.Until(Done, () => keys[turn++ % 4]);
+                case ArcadeView.NumberMerge: return arcade.SlideUntil(Done);
                 case ArcadeView.BlockDrop: return arcade.Until(Done, () => "press Space");
                 case ArcadeView.MemoryMatch:
                     var memory = arcade.Game<MemoryMatchGame>("_memoryMatch");
