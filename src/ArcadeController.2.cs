@@ -485,9 +485,9 @@ namespace Zenmeren.REPOArcade
                     {
                         UnlockAchievement("circle_first");
                     }
-                    // Adds the lifetime total to this run's live count, because the run's captures
-                    // join the total only at game end.
-                    if (_totalCircleConquestCaptures + _circleConquest.TerritoriesCaptured >= 10)
+                    // Adds the lifetime total to this run's live count until the run's captures
+                    // join the total at game end, so they are not counted twice after that.
+                    if (_totalCircleConquestCaptures + (_circleConquestResultRecorded ? 0 : _circleConquest.TerritoriesCaptured) >= 10)
                     {
                         UnlockAchievement("circle_territories_10");
                     }

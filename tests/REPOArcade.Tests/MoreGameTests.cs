@@ -179,6 +179,9 @@ namespace REPOArcade.Tests
             var stats = arcade.Stats();
             Assert.Equal("1", stats["TotalCircleConquestBossesDefeated"]);
             Assert.Equal(conquest.TerritoriesCaptured.ToString(), stats["BestCircleConquestTerritories"]);
+            Assert.InRange(conquest.TerritoriesCaptured, 5, 9);
+            arcade.Run("wait 5");
+            Assert.DoesNotContain("circle_territories_10", arcade.Stats()["UnlockedAchievements"]);
         }
 
         [Fact]
