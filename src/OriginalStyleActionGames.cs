@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Random = System.Random;
 
 namespace Zenmeren.REPOArcade;
 
@@ -376,8 +377,9 @@ internal sealed class WhackAMoleGame
         // Time running out ends the game and clears the target, so nothing stays highlighted.
         if (TimeRemaining <= 0f) { IsGameOver = true; CurrentTarget = -1; return; }
         _targetTimer -= Math.Max(0f, delta);
-        // A target that times out counts as a miss and resets the combo.
-        if (_targetTimer <= 0f) { Misses++; Combo = 0; AdvanceTarget(); }
+        // A target that times out counts as a miss and resets the combo, except a decoy, which
+        // the player is right to leave alone.
+        if (_targetTimer <= 0f) { if (!TargetIsDecoy) { Misses++; Combo = 0; } AdvanceTarget(); }
     }
 
     public void Hit(int index)

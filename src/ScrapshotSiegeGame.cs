@@ -374,7 +374,9 @@ internal sealed class ScrapshotSiegeGame
 
     private bool IsBlockSupported(ScrapshotBlock block)
     {
-        if (block.Position.y - block.Size.y * 0.5f <= 0.12f) return true;
+        // A block on the floor that is still moving keeps being simulated, so its speed is damped
+        // by the floor instead of staying fast while it sits still.
+        if (block.Position.y - block.Size.y * 0.5f <= 0.12f && block.Velocity.sqrMagnitude <= 0.35f) return true;
         // A block that was hit and is still moving counts as unsupported, so it can slide off its
         // perch instead of snapping back onto it.
         if (block.WasHit && block.Velocity.sqrMagnitude > 0.35f) return false;
