@@ -157,18 +157,18 @@ namespace Zenmeren.REPOArcade
             // The rect lies flat along x, centred on the segment midpoint, with the full length as
             // width; rotating about its centre by the angle lines it up with from→to.
             Rect r = new Rect((from.x + to.x) * 0.5f - len * 0.5f, (from.y + to.y) * 0.5f - thickness * 0.5f, len, thickness);
+            Matrix4x4 m = GUI.matrix;
+            GUIUtility.RotateAroundPivot(angle, r.center);
             if (glow)
                 DrawGlowQuad(r, color, 1);
             else
             {
                 Color old = GUI.color;
                 GUI.color = color;
-                Matrix4x4 m = GUI.matrix;
-                GUIUtility.RotateAroundPivot(angle, r.center);
                 GUI.DrawTexture(r, _solidTexture);
-                GUI.matrix = m;
                 GUI.color = old;
             }
+            GUI.matrix = m;
                 }
 
         private void DrawSparkle(Vector2 center, float size, Color color, float rotation = 0f)
