@@ -383,6 +383,7 @@ public sealed partial class ArcadeController : MonoBehaviour
         UnlockAchievement("challenge_complete");
         AddArcadeXp(35 + _challengeWins * 10, _challengeIsDaily ? "Daily Challenge completed" : "Arcade Challenge completed");
 
+        bool dailyClaimed = false;
         if (_challengeIsDaily)
         {
             string today = DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
@@ -403,6 +404,7 @@ public sealed partial class ArcadeController : MonoBehaviour
                 _dailyBestStreak = Math.Max(_dailyBestStreak, _dailyCurrentStreak);
                 _dailyRunsCompleted++;
                 _dailyLastCompletedDate = _challengeDailyDate;
+                dailyClaimed = true;
                 _dailyBestScore = Math.Max(_dailyBestScore, _challengeDailyScore);
                 int dailyReward = 15 + _challengeWins * 5;
                 _challengeTicketBonus += dailyReward;
@@ -481,9 +483,8 @@ public sealed partial class ArcadeController : MonoBehaviour
         {
             _challengeMessage = "NIGHTMARE MASTER! All objectives complete. Challenge Champion and Nightmare Mark unlocked. Bonus tickets: " + _challengeTicketBonus + ".";
         }
-        // The last-completed-date check means daily perfection is only announced when this run
-        // actually claimed today's daily reward.
-        if (_challengeIsDaily && _challengeWins == 3 && _dailyLastCompletedDate == _challengeDailyDate)
+        // Daily perfection is only announced when this run actually claimed today's daily reward.
+        if (_challengeIsDaily && _challengeWins == 3 && dailyClaimed)
         {
             _challengeMessage = "DAILY PERFECTION! All three rounds won. Daily Champion theme unlocked. Bonus tickets: " + _challengeTicketBonus + ".";
         }
