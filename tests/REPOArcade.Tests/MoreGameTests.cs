@@ -159,6 +159,9 @@ namespace REPOArcade.Tests
             using var arcade = StartGame("CIRCLE CONQUEST");
             var conquest = arcade.Game<CircleConquestGame>("_circleConquest");
             var home = conquest.GetTerritory(0);
+            // The map is random; a lightly held neighbour keeps the first capture off a losing streak of rolls.
+            conquest.GetTerritory(2).Garrison = 1;
+            conquest.GetTerritory(2).FortLevel = 0;
             arcade.Run(Players.CircleAt(arcade, 0)).Press("MILITIA +2");
             Assert.Equal(14, home.Militia);
             Assert.True(arcade.Shows("FOOD  44"));
