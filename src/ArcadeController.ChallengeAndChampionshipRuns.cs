@@ -165,7 +165,7 @@ namespace Zenmeren.REPOArcade
         private void StartChallengeRun(int difficulty,bool daily) { StartChallengeRun(difficulty,daily,false); }
         private void StartChallengeRun(int difficulty,bool daily,bool weekly) {
             string key=DateTime.Today.ToString("yyyy-MM-dd",CultureInfo.InvariantCulture);
-            string weekkey=CurrentWeekKey();
+            string weekKey=CurrentWeekKey();
             // Ordinal comparison against the invariant-formatted date blocks a second daily claim
             // on the same local day. The message is set and the view opened without starting a
             // run.
@@ -174,13 +174,13 @@ namespace Zenmeren.REPOArcade
                 _challengeMessage="Today's Daily Challenge is already completed. Daily rewards cannot be claimed twice.";
                 _view=ArcadeView.DailyChallenge;return;
             }
-            _challengeIsDaily=daily;_challengeIsWeekly=weekly;_challengeDailyDate=daily?key:string.Empty;_challengeWeeklyKey=weekly?weekkey:string.Empty;
+            _challengeIsDaily=daily;_challengeIsWeekly=weekly;_challengeDailyDate=daily?key:string.Empty;_challengeWeeklyKey=weekly?weekKey:string.Empty;
             // Difficulty is clamped to 0..3. Weekly runs use the modifier fixed for that week,
             // daily runs always use modifier 0, and only free runs use the player's selection.
-            _challengeDifficulty=Mathf.Clamp(difficulty,0,3); _challengeModifier=weekly?WeeklyModifierForKey(weekkey):daily?0:_selectedChallengeModifier; _challengeActive=true; _challengeAwaitingNext=false; _challengeRunComplete=false; _challengeStage=0; _challengeWins=0; _challengeStreak=0; _challengeTicketBonus=0; _challengeDailyScore=0; _challengeCurrentGame=string.Empty;
+            _challengeDifficulty=Mathf.Clamp(difficulty,0,3); _challengeModifier=weekly?WeeklyModifierForKey(weekKey):daily?0:_selectedChallengeModifier; _challengeActive=true; _challengeAwaitingNext=false; _challengeRunComplete=false; _challengeStage=0; _challengeWins=0; _challengeStreak=0; _challengeTicketBonus=0; _challengeDailyScore=0; _challengeCurrentGame=string.Empty;
             _challengeResults.Clear(); _challengeDeck.Clear();
             if(daily){ _challengeDeck.AddRange(BuildDailyChallengeDeck(key)); _challengeMessage="Daily challenge for "+key+" started. This sequence is seeded by the local date."; }
-            else if(weekly){ _challengeDeck.AddRange(BuildWeeklyGauntletDeck(weekkey)); _challengeMessage="Weekly Gauntlet for week of "+weekkey+" started with the fixed "+GetChallengeModifierName(_challengeModifier)+" modifier."; }
+            else if(weekly){ _challengeDeck.AddRange(BuildWeeklyGauntletDeck(weekKey)); _challengeMessage="Weekly Gauntlet for week of "+weekKey+" started with the fixed "+GetChallengeModifierName(_challengeModifier)+" modifier."; }
             else {
                 _challengeDeck.AddRange(new[]{"mines","snake","escape","brick","pong","merge","blockdrop","space","dungeon","mole","turbo","tower","scrapshot","circle","putt"});
                 // The free-play deck is shuffled with the shared _challengeRng, so unlike daily

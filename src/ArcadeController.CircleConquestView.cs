@@ -294,8 +294,8 @@ namespace Zenmeren.REPOArcade
             Vector2 end = CircleConquestMapPoint(to, mapRect);
             Color link = from.Revealed && to.Revealed ? new Color(0.53f, 0.72f, 0.77f, 0.9f) : new Color(0.22f, 0.38f, 0.43f, 0.50f);
             // A dark copy offset by (1.5, 2) is drawn first as a drop shadow under the real link.
-            DrawScrapshotDots(start + new Vector2(1.5f, 2f), end + new Vector2(1.5f, 2f), new Color(0.01f, 0.04f, 0.06f, 0.72f), 4f);
-            DrawScrapshotDots(start, end, link, from.Revealed && to.Revealed ? 2.6f : 1.6f);
+            DrawDottedLine(start + new Vector2(1.5f, 2f), end + new Vector2(1.5f, 2f), new Color(0.01f, 0.04f, 0.06f, 0.72f), 4f);
+            DrawDottedLine(start, end, link, from.Revealed && to.Revealed ? 2.6f : 1.6f);
             Vector2 middle = Vector2.Lerp(start, end, 0.5f);
             // Owner codes in this file: 1 is the player, 2 the rival, 3 the boss, 0 neutral. A
             // link touching the player wins the color over one touching the rival.

@@ -57,7 +57,7 @@ namespace Zenmeren.REPOArcade
                     // Mines are shown only once the game is won or lost, and this check comes
                     // before the revealed and flagged checks, so at game end every mine shows "*"
                     // even where a flag was set.
-                    if (_mines.IsMine(tileX, y) && (_mines.IsLost || _mines.IsWon)) GUI.Box(tile, "*", _mineStyle());
+                    if (_mines.IsMine(tileX, y) && (_mines.IsLost || _mines.IsWon)) GUI.Box(tile, "*", MineStyle());
                     else if (revealed)
                     {
                         GUI.Box(tile, GUIContent.none, _revealedStyle); int neighbors = _mines.NeighboringMines(tileX, y);
@@ -65,7 +65,7 @@ namespace Zenmeren.REPOArcade
                         // has at most 8 neighbours, and the > 0 check already filters out zero.
                         if (neighbors > 0) GUI.Label(tile, neighbors.ToString(), _numberStyles[Mathf.Clamp(neighbors, 1, 8)]);
                     }
-                    else if (flagged) { if (ArcadeButton(tile, "F", _flagStyle())) _mines.ToggleFlag(tileX, y); }
+                    else if (flagged) { if (ArcadeButton(tile, "F", FlagStyle())) _mines.ToggleFlag(tileX, y); }
                     else if (ArcadeButton(tile, GUIContent.none, _tileStyle)) _mines.Reveal(tileX, y);
                     // A shimmer runs across the board because each tile's phase is offset by its x
                     // and y. A tile lights for 16% of each cycle, and the 0.34 rate gives a cycle
@@ -87,7 +87,7 @@ namespace Zenmeren.REPOArcade
         /// The style is built lazily on first use and then cached. It depends on _revealedStyle and
         /// _mineTileTexture, so it must not be requested before those exist.
         /// </summary>
-        private GUIStyle _mineStyle()
+        private GUIStyle MineStyle()
         {
             if (this._mineStyleCache == null) { this._mineStyleCache = new GUIStyle(this._revealedStyle); this._mineStyleCache.normal.background = this._mineTileTexture; this._mineStyleCache.normal.textColor = new Color(1f,0.42f,0.38f); this._mineStyleCache.fontSize = 17; this._mineStyleCache.fontStyle = FontStyle.Bold; }
             return this._mineStyleCache;
@@ -96,7 +96,7 @@ namespace Zenmeren.REPOArcade
         /// This is also cached lazily. It copies _tileStyle so that flagged tiles keep the same
         /// size and font as hidden tiles.
         /// </summary>
-        private GUIStyle _flagStyle()
+        private GUIStyle FlagStyle()
         {
             if (this._flagStyleCache == null) { this._flagStyleCache = new GUIStyle(this._tileStyle); this._flagStyleCache.normal.background = this._flagTileTexture; this._flagStyleCache.hover.background = this._buttonHoverTexture; this._flagStyleCache.fontStyle = FontStyle.Bold; this._flagStyleCache.normal.textColor = new Color(1f,0.75f,0.25f); }
             return this._flagStyleCache;

@@ -215,11 +215,11 @@ namespace Zenmeren.REPOArcade
                     float y = _windowRect.y + cycle * _windowRect.height;
                     float x = leftSide ? _windowRect.x + 8f + Mathf.Sin(t * 1.7f + petal * 1.2f) * 9f : _windowRect.xMax - 12f + Mathf.Sin(t * 1.45f + petal * 1.1f) * 9f;
                     float rot = Mathf.Sin(t * 2.7f + petal * 1.7f) * 72f;
-                    Color pCol = new Color(1f, 0.48f + 0.22f * Mathf.PingPong(t * 0.35f + petal * 0.11f, 1f), 0.76f, 0.82f);
+                    Color petalColor = new Color(1f, 0.48f + 0.22f * Mathf.PingPong(t * 0.35f + petal * 0.11f, 1f), 0.76f, 0.82f);
                     // A faint halo sits under each petal, then two rotated quads form the petal
                     // and its lighter core, offset 22 degrees.
-                    DrawGlowQuad(new Rect(x - 2f, y - 1f, 5f, 3f), new Color(pCol.r, pCol.g, pCol.b, 0.22f), 1);
-                    DrawRotatedQuad(new Rect(x - 2.6f, y - 1.4f, 5.2f, 2.8f), rot, pCol);
+                    DrawGlowQuad(new Rect(x - 2f, y - 1f, 5f, 3f), new Color(petalColor.r, petalColor.g, petalColor.b, 0.22f), 1);
+                    DrawRotatedQuad(new Rect(x - 2.6f, y - 1.4f, 5.2f, 2.8f), rot, petalColor);
                     DrawRotatedQuad(new Rect(x - 1.2f, y - 0.6f, 2.4f, 1.2f), rot + 22f, new Color(1f, 0.88f, 0.92f, 0.72f));
                 }
             }
@@ -309,14 +309,14 @@ namespace Zenmeren.REPOArcade
             {
                 // nightmare_mark uses red and both treasure effects use gold. Only treasure_orbit
                 // adds the extra sparkles.
-                Color archiveAura = _selectedEffect == "nightmare_mark" ? new Color(1f, 0.10f, 0.21f, 0.78f) : new Color(1f, 0.72f, 0.15f, 0.74f);
+                Color treasureAura = _selectedEffect == "nightmare_mark" ? new Color(1f, 0.10f, 0.21f, 0.78f) : new Color(1f, 0.72f, 0.15f, 0.74f);
                 for (int orbit = 0; orbit < 8; orbit++)
                 {
                     float angle = t * (1.2f + orbit * 0.03f) + orbit * 0.785398f;
                     float x = orbit % 2 == 0 ? _windowRect.x + 18f : _windowRect.xMax - 18f;
                     float y = _windowRect.y + 20f + Mathf.Repeat(orbit * 31f + t * 8f, Mathf.Max(1f, _windowRect.height - 40f));
                     Vector2 p = new Vector2(x + Mathf.Cos(angle) * 5f, y + Mathf.Sin(angle) * 4f);
-                    DrawGlowQuad(new Rect(p.x - 2f, p.y - 2f, 4f, 4f), archiveAura, 2);
+                    DrawGlowQuad(new Rect(p.x - 2f, p.y - 2f, 4f, 4f), treasureAura, 2);
                     if (_selectedEffect == "treasure_orbit" && orbit % 2 == 0) DrawSparkle(p, 5f, new Color(1f, 0.92f, 0.55f, 0.88f), 0f);
                 }
             }

@@ -167,12 +167,12 @@ private void StartSpaceDefender()
 
         private void StartTowerDefense()
         {
-            // Inside a tower challenge the route length grows with difficulty, for example
+            // Inside a tower challenge the wave limit grows with difficulty, for example
             // difficulty 2 gives 3 + 4 = 7. Outside a challenge it is 12.
-            int route = _challengeActive && _challengeCurrentGame == "tower"
+            int waveLimit = _challengeActive && _challengeCurrentGame == "tower"
                 ? 3 + _challengeDifficulty * 2
                 : 12;
-            _towerDefense.StartRun(route);
+            _towerDefense.StartRun(waveLimit);
             _towerDefenseResultRecorded = false;
             _towerSelectedType = 0;
             _towerStatusMessage = "Choose a tower, then click an empty tile to build. Click an existing tower to upgrade it.";
@@ -181,11 +181,11 @@ private void StartSpaceDefender()
         }
         private void StartCircleConquest()
 {
-    // Inside a circle challenge the start uses 3 + 2 × difficulty territories. Otherwise it uses
-    // 0.
-    int startingTerritories = _challengeActive && _challengeCurrentGame == "circle"
+    // Inside a circle challenge the capture goal is 3 + 2 × difficulty territories. Otherwise it is
+    // 0, no goal.
+    int captureGoal = _challengeActive && _challengeCurrentGame == "circle"
         ? 3 + _challengeDifficulty * 2 : 0;
-    _circleConquest.StartCampaign(startingTerritories);
+    _circleConquest.StartCampaign(captureGoal);
     _circleConquestResultRecorded = false;
     _circleSendAll = false;
     _circleMoveMode = false;

@@ -14,10 +14,10 @@ namespace Zenmeren.REPOArcade {
             float gap = 8f;
             // Three stat cards with two gaps between them. For example, a width of 900 gives (900
             // - 16) / 3, about 294.7 pixels per card.
-            float sw = (width - gap * 2f) / 3f;
-            DrawStatCard(new Rect(0f, 66f, sw, 52f), "TICKETS", _tickets.ToString());
-            DrawStatCard(new Rect((sw + gap), 66f, sw, 52f), "GAMES FINISHED", _gamesFinished.ToString());
-            DrawStatCard(new Rect((sw + gap) * 2f, 66f, sw, 52f), "ACHIEVEMENTS", _unlockedAchievements.Count + " / " + AchievementDefinitions.Length);
+            float statWidth = (width - gap * 2f) / 3f;
+            DrawStatCard(new Rect(0f, 66f, statWidth, 52f), "TICKETS", _tickets.ToString());
+            DrawStatCard(new Rect((statWidth + gap), 66f, statWidth, 52f), "GAMES FINISHED", _gamesFinished.ToString());
+            DrawStatCard(new Rect((statWidth + gap) * 2f, 66f, statWidth, 52f), "ACHIEVEMENTS", _unlockedAchievements.Count + " / " + AchievementDefinitions.Length);
 
             float cardGap = 12f;
             float cardWidth = (width - cardGap) / 2f;
@@ -247,10 +247,10 @@ namespace Zenmeren.REPOArcade {
                 for (int i = 0; i < names.Length; i++) { float x = i * (w + 6f); GUIStyle style = i == _challengeDifficulty ? _buttonStyle : _smallButtonStyle; if (!_challengeActive && !_championshipActive && ArcadeButton(new Rect(x, 138f, w, 32f), names[i], style)) { _challengeDifficulty = i; _challengeMessage = names[i] + " selected. Start the run when ready."; SaveStats(); } if (!_challengeActive) GUI.Label(new Rect(x + 2f, 172f, w - 4f, 26f), descriptions[i], _mutedStyle); }
                 GUI.Label(new Rect(0f, 200f, width, 23f), "CHALLENGE MODIFIER", _bodyStyle);
                 string[] modifiers = new[] { "CLASSIC", "ONE LIFE", "SPEED DEMON", "TREASURE FEVER" };
-                float mw = (width - 21f) / 4f;
+                float modifierWidth = (width - 21f) / 4f;
                 // Modifier selection is locked during active runs in the same way. The choice is
                 // saved at once.
-                for (int i = 0; i < modifiers.Length; i++) { GUIStyle style = i == _selectedChallengeModifier ? _buttonStyle : _smallButtonStyle; if (!_challengeActive && !_championshipActive && ArcadeButton(new Rect(i * (mw + 7f), 222f, mw, 28f), modifiers[i], style)) { _selectedChallengeModifier = i; _challengeMessage = GetChallengeModifierDescription(i); SaveStats(); } }
+                for (int i = 0; i < modifiers.Length; i++) { GUIStyle style = i == _selectedChallengeModifier ? _buttonStyle : _smallButtonStyle; if (!_challengeActive && !_championshipActive && ArcadeButton(new Rect(i * (modifierWidth + 7f), 222f, modifierWidth, 28f), modifiers[i], style)) { _selectedChallengeModifier = i; _challengeMessage = GetChallengeModifierDescription(i); SaveStats(); } }
                 GUI.Label(new Rect(0f, 252f, width, 22f), GetChallengeModifierDescription(_selectedChallengeModifier), _mutedStyle);
             }
             GUI.Box(new Rect(0f, 278f, width, 62f), GUIContent.none, _panelStyle);

@@ -61,7 +61,7 @@ namespace Zenmeren.REPOArcade
                 {
                     // Draws dotted lines at one third and two thirds of the height.
                     var y = rect.y + rect.height * line / 3.0f;
-                    DrawScrapshotDots(new Vector2(rect.x + 2.0f, y), new Vector2(rect.xMax - 2.0f, y), shadow, 1.2f);
+                    DrawDottedLine(new Vector2(rect.x + 2.0f, y), new Vector2(rect.xMax - 2.0f, y), shadow, 1.2f);
                 }
                 GUI.color = highlight;
                 GUI.DrawTexture(new Rect(rect.x + 3.0f, rect.y + rect.height * 0.22f, 2.0f, 2.0f), _circleTexture);
@@ -71,13 +71,13 @@ namespace Zenmeren.REPOArcade
             {
                 GUI.color = shadow;
                 // Two joined dotted segments meeting at the same midpoint form one bent crack.
-                DrawScrapshotDots(new Vector2(rect.x + rect.width * 0.58f, rect.y + rect.height * 0.26f), new Vector2(rect.x + rect.width * 0.46f, rect.y + rect.height * 0.53f), shadow, 1.5f);
-                DrawScrapshotDots(new Vector2(rect.x + rect.width * 0.46f, rect.y + rect.height * 0.53f), new Vector2(rect.x + rect.width * 0.60f, rect.y + rect.height * 0.78f), shadow, 1.5f);
+                DrawDottedLine(new Vector2(rect.x + rect.width * 0.58f, rect.y + rect.height * 0.26f), new Vector2(rect.x + rect.width * 0.46f, rect.y + rect.height * 0.53f), shadow, 1.5f);
+                DrawDottedLine(new Vector2(rect.x + rect.width * 0.46f, rect.y + rect.height * 0.53f), new Vector2(rect.x + rect.width * 0.60f, rect.y + rect.height * 0.78f), shadow, 1.5f);
             }
             else if (block.Material == 2)
             {
                 GUI.color = new Color(0.90f, 1.0f, 1.0f, 0.8f);
-                DrawScrapshotDots(new Vector2(rect.x + rect.width * 0.18f, rect.y + rect.height * 0.82f), new Vector2(rect.x + rect.width * 0.78f, rect.y + rect.height * 0.18f), GUI.color, 1.8f);
+                DrawDottedLine(new Vector2(rect.x + rect.width * 0.18f, rect.y + rect.height * 0.82f), new Vector2(rect.x + rect.width * 0.78f, rect.y + rect.height * 0.18f), GUI.color, 1.8f);
                 GUI.DrawTexture(new Rect(rect.x + rect.width * 0.12f, rect.y + rect.height * 0.12f, 2.0f, 2.0f), _circleTexture);
             }
             else
@@ -124,8 +124,8 @@ namespace Zenmeren.REPOArcade
                 GUI.DrawTexture(new Rect(rect.x - 8.0f, rect.y - 8.0f, width + 16.0f, height + 16.0f), _circleTexture);
                 GUI.color = new Color(0.48f, 0.10f, 0.18f, 1.0f);
                 // Horn lengths scale with the scale argument but never get thinner than 2.
-                DrawScrapshotDots(new Vector2(rect.x + width * 0.20f, rect.y + 4.0f), new Vector2(rect.x + width * 0.02f, rect.y - height * 0.20f), GUI.color, Mathf.Max(2.0f, scale * 0.24f));
-                DrawScrapshotDots(new Vector2(rect.x + width * 0.80f, rect.y + 4.0f), new Vector2(rect.x + width * 0.98f, rect.y - height * 0.20f), GUI.color, Mathf.Max(2.0f, scale * 0.24f));
+                DrawDottedLine(new Vector2(rect.x + width * 0.20f, rect.y + 4.0f), new Vector2(rect.x + width * 0.02f, rect.y - height * 0.20f), GUI.color, Mathf.Max(2.0f, scale * 0.24f));
+                DrawDottedLine(new Vector2(rect.x + width * 0.80f, rect.y + 4.0f), new Vector2(rect.x + width * 0.98f, rect.y - height * 0.20f), GUI.color, Mathf.Max(2.0f, scale * 0.24f));
             }
 
             GUI.color = target.IsBoss
@@ -343,7 +343,7 @@ namespace Zenmeren.REPOArcade
             var ball = ScrapPuttWorldToScreen(_scrapPutt.BallPosition, board, scale);
             if (_scrapPuttAiming && _scrapPutt.CanShoot)
             {
-                DrawScrapshotDots(ball, _scrapPuttDragPoint, new Color(1.0f, 0.89f, 0.35f, 0.95f), 2.5f);
+                DrawDottedLine(ball, _scrapPuttDragPoint, new Color(1.0f, 0.89f, 0.35f, 0.95f), 2.5f);
                 // The drag point is converted back to world units so the cap and power do not
                 // depend on board scale.
                 var pull = ScrapPuttScreenToWorld(_scrapPuttDragPoint, board, scale) - _scrapPutt.BallPosition;

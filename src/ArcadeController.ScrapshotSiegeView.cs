@@ -91,12 +91,12 @@ namespace Zenmeren.REPOArcade
             {
                 float segmentX = world.x + segment * world.width / 16f;
                 Color markerColor = segment % 2 == 0 ? new Color(0.97f, 0.65f, 0.19f, 0.76f) : new Color(0.05f, 0.08f, 0.10f, 0.76f);
-                DrawScrapshotDots(new Vector2(segmentX, groundY + 3f), new Vector2(segmentX + Mathf.Max(3f, scale * 1.1f), groundY + Mathf.Max(5f, scale * 1.8f)), markerColor, 2.2f);
+                DrawDottedLine(new Vector2(segmentX, groundY + 3f), new Vector2(segmentX + Mathf.Max(3f, scale * 1.1f), groundY + Mathf.Max(5f, scale * 1.8f)), markerColor, 2.2f);
             }
 
             if (_scrapshotAiming)
             {
-                DrawScrapshotDots(launcherScreen, _scrapshotDragPoint, new Color(0.98f, 0.76f, 0.27f, 0.9f), 3f);
+                DrawDottedLine(launcherScreen, _scrapshotDragPoint, new Color(0.98f, 0.76f, 0.27f, 0.9f), 3f);
                 // Pull is the vector from the drag point back to the sling, in world units:
                 // dragging left gives positive x, and dragging down gives positive y because
                 // screen y grows downward. Max(0.1) guards the divide, though scale is already at
@@ -140,13 +140,13 @@ namespace Zenmeren.REPOArcade
 
             // The sling posts are drawn after the trajectory and before the blocks, targets and
             // projectiles, so those always render over the sling.
-            GUI.color = new Color(0.120f, 0.055f, 0.035f, 0.85f); DrawScrapshotDots(launcherScreen + new Vector2(-10f, 13f), launcherScreen + new Vector2(-3f, -12f), GUI.color, 8f); DrawScrapshotDots(launcherScreen + new Vector2(10f, 13f), launcherScreen + new Vector2(3f, -12f), GUI.color, 8f);
-            GUI.color = new Color(0.75f, 0.39f, 0.17f, 1f); DrawScrapshotDots(launcherScreen + new Vector2(-9f, 12f), launcherScreen + new Vector2(-2f, -12f), GUI.color, 5f); DrawScrapshotDots(launcherScreen + new Vector2(9f, 12f), launcherScreen + new Vector2(2f, -12f), GUI.color, 5f);
+            GUI.color = new Color(0.120f, 0.055f, 0.035f, 0.85f); DrawDottedLine(launcherScreen + new Vector2(-10f, 13f), launcherScreen + new Vector2(-3f, -12f), GUI.color, 8f); DrawDottedLine(launcherScreen + new Vector2(10f, 13f), launcherScreen + new Vector2(3f, -12f), GUI.color, 8f);
+            GUI.color = new Color(0.75f, 0.39f, 0.17f, 1f); DrawDottedLine(launcherScreen + new Vector2(-9f, 12f), launcherScreen + new Vector2(-2f, -12f), GUI.color, 5f); DrawDottedLine(launcherScreen + new Vector2(9f, 12f), launcherScreen + new Vector2(2f, -12f), GUI.color, 5f);
             GUI.color = new Color(0.87f, 0.91f, 0.92f, 1f); GUI.DrawTexture(new Rect(launcherScreen.x - 8f, launcherScreen.y - 8f, 16f, 16f), _circleTexture);
             GUI.color = new Color(0.17f, 0.24f, 0.28f, 1f); GUI.DrawTexture(new Rect(launcherScreen.x - 4f, launcherScreen.y - 4f, 8f, 8f), _circleTexture);
             if (_scrapshotAiming)
             {
-                GUI.color = new Color(0.98f, 0.43f, 0.24f, 0.9f); DrawScrapshotDots(launcherScreen + new Vector2(-2f, -9f), _scrapshotDragPoint, GUI.color, 2.6f); DrawScrapshotDots(launcherScreen + new Vector2(2f, -9f), _scrapshotDragPoint, GUI.color, 2.6f);
+                GUI.color = new Color(0.98f, 0.43f, 0.24f, 0.9f); DrawDottedLine(launcherScreen + new Vector2(-2f, -9f), _scrapshotDragPoint, GUI.color, 2.6f); DrawDottedLine(launcherScreen + new Vector2(2f, -9f), _scrapshotDragPoint, GUI.color, 2.6f);
             }
 
             IList<ScrapshotBlock> blocks = _scrapshot.Blocks;
@@ -183,7 +183,7 @@ namespace Zenmeren.REPOArcade
                 Vector2 tail = new Vector2(projectile.Velocity.x, -projectile.Velocity.y);
                 if (tail.magnitude > 0.05f) tail = tail.normalized * Mathf.Clamp(tail.magnitude * 0.3f, 7f, 24f);
                 GUI.color = new Color(color.r, color.g, color.b, 0.22f); GUI.DrawTexture(new Rect(center.x - size, center.y - size, size * 2, size * 2), _circleTexture);
-                DrawScrapshotDots(center + tail, center, new Color(color.r, color.g, color.b, 0.65f), Mathf.Max(2f, size * 0.38f));
+                DrawDottedLine(center + tail, center, new Color(color.r, color.g, color.b, 0.65f), Mathf.Max(2f, size * 0.38f));
                 GUI.color = color; GUI.DrawTexture(new Rect(center.x - size * 0.5f, center.y - size * 0.5f, size, size), _circleTexture);
                 GUI.color = Color.white; GUI.DrawTexture(new Rect(center.x - size * 0.22f, center.y - size * 0.22f, size * 0.44f, size * 0.44f), _solidTexture);
             }
@@ -295,7 +295,7 @@ namespace Zenmeren.REPOArcade
             return new Rect(canvas.x + (canvas.width - width) * 0.5f, canvas.y + (canvas.height - height) * 0.5f, width, height);
         }
 
-        private void DrawScrapshotDots(Vector2 from, Vector2 to, Color color, float thickness)
+        private void DrawDottedLine(Vector2 from, Vector2 to, Color color, float thickness)
         {
             if (_solidTexture == null) return;
             Vector2 delta = to - from;

@@ -246,9 +246,9 @@ namespace Zenmeren.REPOArcade
                 GUI.color = new Color(0.36f, 0.39f, 0.34f, 1f);
                 GUI.DrawTexture(new Rect(tile.x + 4f, tile.y + 4f, tile.width - 8f, tile.height - 8f), _solidTexture);
                 GUI.color = new Color(0.64f, 0.64f, 0.53f, 0.75f);
-                for (int focus = 0; focus < 3; focus++)
+                for (int dash = 0; dash < 3; dash++)
                 {
-                    GUI.DrawTexture(new Rect(tile.x + 7f + focus * Mathf.Max(6f, (tile.width - 14f) / 3f), tile.center.y - 1f, Mathf.Max(3f, tile.width * 0.1f), 2f), _solidTexture);
+                    GUI.DrawTexture(new Rect(tile.x + 7f + dash * Mathf.Max(6f, (tile.width - 14f) / 3f), tile.center.y - 1f, Mathf.Max(3f, tile.width * 0.1f), 2f), _solidTexture);
                 }
 
                 // Entrance and exit platforms sit on the fixed enemy path.
@@ -309,18 +309,18 @@ namespace Zenmeren.REPOArcade
                 GUI.color = towerColor;
                 if (tower.Type == 0)
                 {
-                    DrawScrapshotDots(center + new Vector2(-2f, -2f), center + new Vector2(size * 0.43f, -size * 0.24f), towerColor, 3.2f);
-                    DrawScrapshotDots(center + new Vector2(-2f, 2f), center + new Vector2(size * 0.43f, size * 0.03f), towerColor, 3.2f);
+                    DrawDottedLine(center + new Vector2(-2f, -2f), center + new Vector2(size * 0.43f, -size * 0.24f), towerColor, 3.2f);
+                    DrawDottedLine(center + new Vector2(-2f, 2f), center + new Vector2(size * 0.43f, size * 0.03f), towerColor, 3.2f);
                 }
                 else if (tower.Type == 1)
                 {
                     GUI.DrawTexture(new Rect(center.x - size * 0.14f, center.y - size * 0.14f, size * 0.28f, size * 0.28f), _circleTexture);
-                    DrawScrapshotDots(center + new Vector2(-size * 0.25f, 0f), center + new Vector2(size * 0.25f, 0f), towerColor, 1.7f);
-                    DrawScrapshotDots(center + new Vector2(0f, -size * 0.25f), center + new Vector2(0f, size * 0.25f), towerColor, 1.7f);
+                    DrawDottedLine(center + new Vector2(-size * 0.25f, 0f), center + new Vector2(size * 0.25f, 0f), towerColor, 1.7f);
+                    DrawDottedLine(center + new Vector2(0f, -size * 0.25f), center + new Vector2(0f, size * 0.25f), towerColor, 1.7f);
                 }
                 else if (tower.Type == 2)
                 {
-                    DrawScrapshotDots(center + new Vector2(-size * 0.18f, 0f), center + new Vector2(size * 0.46f, 0f), towerColor, 3.1f);
+                    DrawDottedLine(center + new Vector2(-size * 0.18f, 0f), center + new Vector2(size * 0.46f, 0f), towerColor, 3.1f);
                     GUI.DrawTexture(new Rect(center.x + size * 0.08f, center.y - size * 0.29f, size * 0.12f, size * 0.18f), _solidTexture);
                 }
                 else
@@ -386,14 +386,14 @@ namespace Zenmeren.REPOArcade
             if (enemy.IsFast)
             {
                 GUI.color = new Color(1f, 0.92f, 0.32f, 1f);
-                DrawScrapshotDots(new Vector2(rect.x - size * 0.2f, rect.y + size * 0.5f), new Vector2(rect.x - 1f, rect.y + size * 0.5f), GUI.color, 2f);
+                DrawDottedLine(new Vector2(rect.x - size * 0.2f, rect.y + size * 0.5f), new Vector2(rect.x - 1f, rect.y + size * 0.5f), GUI.color, 2f);
             }
 
             if (enemy.IsBoss)
             {
                 GUI.color = new Color(1f, 0.46f, 0.4f, 1f);
-                DrawScrapshotDots(new Vector2(rect.x + size * 0.2f, rect.y + 2f), new Vector2(rect.x + size * 0.06f, rect.y - size * 0.2f), GUI.color, 3f);
-                DrawScrapshotDots(new Vector2(rect.x + size * 0.8f, rect.y + 2f), new Vector2(rect.x + size * 0.94f, rect.y - size * 0.2f), GUI.color, 3f);
+                DrawDottedLine(new Vector2(rect.x + size * 0.2f, rect.y + 2f), new Vector2(rect.x + size * 0.06f, rect.y - size * 0.2f), GUI.color, 3f);
+                DrawDottedLine(new Vector2(rect.x + size * 0.8f, rect.y + 2f), new Vector2(rect.x + size * 0.94f, rect.y - size * 0.2f), GUI.color, 3f);
             }
 
             GUI.color = new Color(0.02f, 0.05f, 0.06f, 0.94f);
@@ -445,7 +445,7 @@ namespace Zenmeren.REPOArcade
                 GUI.color = new Color(0.92f, 0.76f, 0.36f, 0.78f);
                 for (int vein = 0; vein < 3; vein++)
                 {
-                    DrawScrapshotDots(
+                    DrawDottedLine(
                         new Vector2(hit.x + size * 0.16f, hit.y + size * (0.24f + vein * 0.16f)),
                         new Vector2(hit.x + size * 0.84f, hit.y + size * (0.24f + vein * 0.16f)),
                         GUI.color,

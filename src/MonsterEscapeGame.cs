@@ -92,11 +92,11 @@ internal sealed class MonsterEscapeGame
             for (var index = 0; index < _monsters.Count; index++)
             {
                 // Only walls block monsters; they path through each other and through treasures.
-                var next2 = NextStepToward(_monsters[index], _player);
-                _monsters[index] = next2;
+                var monsterStep = NextStepToward(_monsters[index], _player);
+                _monsters[index] = monsterStep;
                 // A monster already on the player's cell stays put and still counts as a catch, so
                 // walking into a monster also ends the game.
-                if (next2 == _player)
+                if (monsterStep == _player)
                 {
                     IsGameOver = true;
                     return;

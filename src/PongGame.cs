@@ -79,8 +79,8 @@ internal sealed class PongGame
         var speed = Mathf.Min(48f, Mathf.Sqrt(_ballVelocityX * _ballVelocityX + _ballVelocityY * _ballVelocityY) + 0.9f);
         _ballVelocityX = (fromPlayer ? 1f : -1f) * Mathf.Max(21f, Mathf.Abs(_ballVelocityX) * 0.98f);
         _ballVelocityY = offset * speed * 0.8f;
-        var nv = new Vector2(_ballVelocityX, _ballVelocityY).normalized * speed;
-        _ballVelocityX = nv.x; _ballVelocityY = nv.y;
+        var bounced = new Vector2(_ballVelocityX, _ballVelocityY).normalized * speed;
+        _ballVelocityX = bounced.x; _ballVelocityY = bounced.y;
     }
 
     private void Serve(int horizontalDirection)

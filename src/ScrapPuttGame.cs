@@ -278,12 +278,12 @@ namespace Zenmeren.REPOArcade
                     // The bumper acts as a circle from its smaller side, widened by the ball
                     // radius.
                     float radius = Mathf.Min(r.width, r.height) * .5f + BallRadius;
-                    Vector2 delta2 = BallPosition - center;
-                    if (delta2.sqrMagnitude < radius * radius)
+                    Vector2 fromCenter = BallPosition - center;
+                    if (fromCenter.sqrMagnitude < radius * radius)
                     {
                         // A ball exactly at the centre would give no direction, so it is pushed
                         // straight up.
-                        Vector2 normal = delta2.sqrMagnitude < .01f ? Vector2.up : delta2.normalized;
+                        Vector2 normal = fromCenter.sqrMagnitude < .01f ? Vector2.up : fromCenter.normalized;
                         float speed = Mathf.Max(210f, Velocity.magnitude * 1.04f);
                         BallPosition = center + normal * radius;
                         // The bounce adds a 55 kick outward and is capped at 1.25 times the larger
@@ -356,9 +356,9 @@ namespace Zenmeren.REPOArcade
                 // Score is 100 per stroke under par plus two, at least 50; a par-3 hole in 2 earns
                 // 300.
                 Score += Mathf.Max(50, ((Par + 2) - Strokes) * 100);
-                string terminScore = Strokes < Par ? (Par - Strokes) + " under par" :
+                string parResult = Strokes < Par ? (Par - Strokes) + " under par" :
                                      Strokes == Par ? "par" : "+" + (Strokes - Par);
-                Message = "HOLE SUNK! " + terminScore + ".";
+                Message = "HOLE SUNK! " + parResult + ".";
             }
             else
             {
