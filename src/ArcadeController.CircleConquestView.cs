@@ -84,7 +84,7 @@ namespace Zenmeren.REPOArcade
         private Vector2 ScrapPuttWorldToScreen(Vector2 world, Rect canvas, float scale)
         {
             Rect bounds = ScrapPuttWorldBounds(canvas, scale);
-            return new Vector2(bounds.x + (world.x * scale), bounds.y + ((560f - world.y) * scale));
+            return new Vector2(bounds.x + (world.x * scale), bounds.y + ((ScrapPuttGame.WorldHeight - world.y) * scale));
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace Zenmeren.REPOArcade
         private Vector2 ScrapPuttScreenToWorld(Vector2 screen, Rect canvas, float scale)
         {
             Rect bounds = ScrapPuttWorldBounds(canvas, scale);
-            return new Vector2((screen.x - bounds.x) / scale, 560f - ((screen.y - bounds.y) / scale));
+            return new Vector2((screen.x - bounds.x) / scale, ScrapPuttGame.WorldHeight - ((screen.y - bounds.y) / scale));
         }
 
         /// <summary>
@@ -104,8 +104,8 @@ namespace Zenmeren.REPOArcade
         /// </summary>
         private Rect ScrapPuttWorldBounds(Rect canvas, float scale)
         {
-            float width = 1000f * scale;
-            float height = 560f * scale;
+            float width = ScrapPuttGame.WorldWidth * scale;
+            float height = ScrapPuttGame.WorldHeight * scale;
             return new Rect(canvas.x + ((canvas.width - width) * 0.5f), canvas.y + ((canvas.height - height) * 0.5f), width, height);
         }
 
@@ -116,7 +116,7 @@ namespace Zenmeren.REPOArcade
         private Rect ScrapPuttWorldRect(Rect world, Rect canvas, float scale)
         {
             Rect bounds = ScrapPuttWorldBounds(canvas, scale);
-            return new Rect(bounds.x + (world.x * scale), bounds.y + ((560f - world.yMax) * scale), world.width * scale, world.height * scale);
+            return new Rect(bounds.x + (world.x * scale), bounds.y + ((ScrapPuttGame.WorldHeight - world.yMax) * scale), world.width * scale, world.height * scale);
         }
 
     private void DrawArcadeChampionship(float width, float height)

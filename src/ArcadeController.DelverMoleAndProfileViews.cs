@@ -27,8 +27,8 @@ public sealed partial class ArcadeController : MonoBehaviour
         GUI.Label(new Rect(548f, 70f, 150f, 24f), "GOLD: " + _dungeonDelver.Gold, _bodyStyle);
         GUI.Label(new Rect(704f, 70f, 180f, 24f), "RELICS: " + _dungeonDelver.TreasuresCollected + "/" + _dungeonDelver.TreasureGoal, _mutedStyle);
 
-        const int columns = 17;
-        const int rows = 11;
+        const int columns = DungeonDelverGame.Width;
+        const int rows = DungeonDelverGame.Height;
         // The cell size is the smallest of a 43-pixel cap, the width share of 17 columns and the
         // height share of 11 rows, with 28 and 230 pixels reserved for margins and the header and
         // footer. For example, at 800 by 700 this gives min(43, 45.4, 42.7) = 42.7.

@@ -445,7 +445,7 @@ private void StartScrapPutt()
                     else if (key == "BestTurboDistance") _bestTurboDistance = Math.Max(0, number);
                     else if (key == "BestTowerDefenseWave") _bestTowerDefenseWave = Math.Max(0, number);
                     else if (key == "BestTowerDefenseScore") _bestTowerDefenseScore = Math.Max(0, number);
-                    else if (key == "BestScrapshotLevel") _bestScrapshotLevel = Mathf.Clamp(number, 0, 20);
+                    else if (key == "BestScrapshotLevel") _bestScrapshotLevel = Mathf.Clamp(number, 0, ScrapshotSiegeGame.CampaignLevels);
                     else if (key == "BestScrapshotScore") _bestScrapshotScore = Math.Max(0, number);
                     else if (key == "TotalScrapshotTargetsDestroyed") _totalScrapshotTargetsDestroyed = Math.Max(0, number);
                     else if (key == "TotalScrapshotLevelsCleared") _totalScrapshotLevelsCleared = Math.Max(0, number);

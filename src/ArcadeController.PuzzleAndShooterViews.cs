@@ -112,19 +112,19 @@ namespace Zenmeren.REPOArcade
             // The cell size is capped at 27 and floored at 14, so the board can overflow a small
             // window. For 800×600 it is min(27, 22.75, 54) = 22.75, which gives a 227.5 × 455
             // board.
-            float cell = Mathf.Min(27f, (height - 145f) / 20f, (width - 260f) / 10f);
+            float cell = Mathf.Min(27f, (height - 145f) / BlockDropGame.Height, (width - 260f) / BlockDropGame.Width);
             cell = Mathf.Max(14f, cell);
-            float boardWidth = cell * 10f;
-            float boardHeight = cell * 20f;
+            float boardWidth = cell * BlockDropGame.Width;
+            float boardHeight = cell * BlockDropGame.Height;
             float left = (width - boardWidth) * 0.5f;
             float top = 108f + Mathf.Max(0f, (height - 135f - boardHeight) * 0.5f);
             Rect board = new Rect(left, top, boardWidth, boardHeight);
             DrawArcadeBoardFrame(board, new Color(0.35f, 0.79f, 1f, 1f), 4.5f);
             GUI.DrawTexture(board, _snakeBoardTexture);
 
-            for (int y = 0; y < 20; y++)
+            for (int y = 0; y < BlockDropGame.Height; y++)
             {
-                for (int x = 0; x < 10; x++)
+                for (int x = 0; x < BlockDropGame.Width; x++)
                 {
                     int value = _blockDrop.GetCell(x, y);
                     // Each cell is inset by 1px on every side, so neighbouring blocks show a 2px
@@ -161,7 +161,7 @@ namespace Zenmeren.REPOArcade
                 Vector2Int point = active[i];
                 // Parts of the piece that are outside the 10×20 grid, such as rows above the top
                 // while it spawns, are skipped rather than drawn over the header.
-                if (point.x < 0 || point.y < 0 || point.x >= 10 || point.y >= 20) continue;
+                if (point.x < 0 || point.y < 0 || point.x >= BlockDropGame.Width || point.y >= BlockDropGame.Height) continue;
                 Rect rect = new Rect(left + point.x * cell + 1f, top + point.y * cell + 1f, cell - 2f, cell - 2f);
                 // The colour comes from the piece type rather than from a grid value, so the piece
                 // matches the blocks it leaves once locked.

@@ -240,7 +240,7 @@ namespace Zenmeren.REPOArcade
             GUI.Box(board, GUIContent.none, _panelStyle);
             // Fits a 1000 × 560 world into the board, leaving 8 px of margin per side. A 1016 ×
             // 576 board gives scale 1.0, and the smaller axis decides.
-            var scale = Mathf.Min((board.width - 16.0f) / 1000.0f, (board.height - 16.0f) / 560.0f);
+            var scale = Mathf.Min((board.width - 16.0f) / ScrapPuttGame.WorldWidth, (board.height - 16.0f) / ScrapPuttGame.WorldHeight);
             // The 0.45 floor keeps the course readable. On very small boards the world can then
             // spill past the board edges.
             scale = Mathf.Max(0.45f, scale);

@@ -12,7 +12,7 @@ namespace Zenmeren.REPOArcade
     {
         private void DrawScrapshotSiege(float width, float height)
         {
-            GUI.Label(new Rect(0f, 0f, width, 34f), "SCRAPSHOT SIEGE  •  LEVEL " + _scrapshot.Level + "/" + 20, _titleStyle);
+            GUI.Label(new Rect(0f, 0f, width, 34f), "SCRAPSHOT SIEGE  •  LEVEL " + _scrapshot.Level + "/" + ScrapshotSiegeGame.CampaignLevels, _titleStyle);
             GUI.Label(new Rect(2f, 35f, width - 4f, 24f), "Drag left/down from the sling to aim. Pull farther back for more power, then release to fire.", _subtitleStyle);
 
             if (ArcadeButton(new Rect(0f, 68f, 78f, 30f), "BACK", _smallButtonStyle))
@@ -50,7 +50,7 @@ namespace Zenmeren.REPOArcade
 
             // The world is a fixed 100 x 56 unit field, fitted inside the canvas with a 5px margin
             // on each side. Example: a 610 x 346 canvas gives min(6.0, 6.0) = 6.
-            float scale = Mathf.Min((canvas.width - 10f) / 100f, (canvas.height - 10f) / 56f);
+            float scale = Mathf.Min((canvas.width - 10f) / ScrapshotSiegeGame.WorldWidth, (canvas.height - 10f) / ScrapshotSiegeGame.WorldHeight);
             // The 1.8 floor can make the world wider than a very small canvas. Bounds are centred,
             // so the world then spills evenly past the canvas edges.
             scale = Mathf.Max(1.8f, scale);
@@ -105,9 +105,9 @@ namespace Zenmeren.REPOArcade
                 // Pull length is capped at 11.5 world units, so dragging farther than that changes
                 // only the direction. The same cap is applied on release, which keeps the preview
                 // matching the real shot.
-                if (pullWorld.magnitude > 11.5f) pullWorld = pullWorld.normalized * 11.5f;
+                if (pullWorld.magnitude > ScrapshotSiegeGame.MaxPullDistance) pullWorld = pullWorld.normalized * ScrapshotSiegeGame.MaxPullDistance;
                 Vector2 previewVelocity = ScrapshotSiegeGame.LaunchVelocityFromPull(pullWorld);
-                float previewPower = Mathf.Clamp01(pullWorld.magnitude / 11.5f);
+                float previewPower = Mathf.Clamp01(pullWorld.magnitude / ScrapshotSiegeGame.MaxPullDistance);
                 Rect powerBackground = new Rect(canvas.x + 9, canvas.y + 9, 150f, 31f);
                 GUI.color = new Color(0.015f, 0.035f, 0.055f, 0.87f); GUI.DrawTexture(powerBackground, _solidTexture);
                 GUI.color = new Color(0.86f, 0.91f, 0.94f, 0.95f); GUI.Label(new Rect(powerBackground.x + 6, powerBackground.y + 1, powerBackground.width - 12, 14), "PULL POWER  " + Mathf.RoundToInt(previewPower * 100) + "%", _mutedStyle);
@@ -129,7 +129,7 @@ namespace Zenmeren.REPOArcade
                         // Plotting stops at the first point outside the 100-wide world or below y
                         // = 0. Later dots are never drawn, even if wind would carry the shot back
                         // inside.
-                        if (predictedWorldPosition.x < 0f || predictedWorldPosition.x > 100f || predictedWorldPosition.y < 0f) break;
+                        if (predictedWorldPosition.x < 0f || predictedWorldPosition.x > ScrapshotSiegeGame.WorldWidth || predictedWorldPosition.y < 0f) break;
                         Vector2 predictedScreenPosition = ScrapshotWorldToScreen(predictedWorldPosition, canvas, scale);
                         // Alpha fades by 0.025 per step. At step 30 it is 0.68 - 0.75, which is
                         // below zero, so the last few dots of the full guide are invisible.
@@ -268,7 +268,7 @@ namespace Zenmeren.REPOArcade
             {
                 _scrapshotDragPoint = current.mousePosition;
                 Vector2 pullWorld = new Vector2(launcherScreen.x - current.mousePosition.x, current.mousePosition.y - launcherScreen.y) / Mathf.Max(0.1f, scale);
-                if (pullWorld.magnitude > 11.5f) pullWorld = pullWorld.normalized * 11.5f;
+                if (pullWorld.magnitude > ScrapshotSiegeGame.MaxPullDistance) pullWorld = pullWorld.normalized * ScrapshotSiegeGame.MaxPullDistance;
                 Vector2 launchVelocity = ScrapshotSiegeGame.LaunchVelocityFromPull(pullWorld);
                 // Three checks prevent a launch here: a tap that moved less than 7px, a shot that
                 // is not clearly forward, and a pull under 1 world unit. Launch is called only
@@ -285,13 +285,13 @@ namespace Zenmeren.REPOArcade
             Rect bounds = ScrapshotWorldBounds(canvas, scale);
             // World y points up and screen y points down. For example, at scale 6, world y = 56
             // maps to the top of the bounds and y = 0 maps to 336px below it.
-            return new Vector2(bounds.x + world.x * scale, bounds.y + (56f - world.y) * scale);
+            return new Vector2(bounds.x + world.x * scale, bounds.y + (ScrapshotSiegeGame.WorldHeight - world.y) * scale);
         }
 
         private Rect ScrapshotWorldBounds(Rect canvas, float scale)
         {
-            float width = 100f * scale;
-            float height = 56f * scale;
+            float width = ScrapshotSiegeGame.WorldWidth * scale;
+            float height = ScrapshotSiegeGame.WorldHeight * scale;
             return new Rect(canvas.x + (canvas.width - width) * 0.5f, canvas.y + (canvas.height - height) * 0.5f, width, height);
         }
 

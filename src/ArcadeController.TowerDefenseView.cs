@@ -48,15 +48,15 @@ namespace Zenmeren.REPOArcade
             // Tile size is the largest square that still leaves about 300px to the right of the
             // 10-wide board for the build panel and about 190px above and below the 7-tall board,
             // capped at 55. For example, an 800x600 area gives min(55, 50, 58.6) = 50.
-            float cell = Mathf.Min(55f, (width - 300f) / 10f, (height - 190f) / 7f);
+            float cell = Mathf.Min(55f, (width - 300f) / TowerDefenseGame.GridWidth, (height - 190f) / TowerDefenseGame.GridHeight);
             // The 28px floor wins over the fit, so on a small window the board and panel can run
             // past the given width and height instead of shrinking to unreadable tiles.
             cell = Mathf.Max(28f, cell);
 
             float boardLeft = 2f;
             float boardTop = 130f;
-            float boardWidth = cell * 10f;
-            float boardHeight = cell * 7f;
+            float boardWidth = cell * TowerDefenseGame.GridWidth;
+            float boardHeight = cell * TowerDefenseGame.GridHeight;
 
             DrawArcadeBoardFrame(new Rect(boardLeft, boardTop, boardWidth, boardHeight), new Color(0.28f, 0.91f, 0.68f, 1f), 4f);
 
@@ -77,9 +77,9 @@ namespace Zenmeren.REPOArcade
             }
             GUI.color = previousBoardColor;
 
-            for (int y = 0; y < 7; y++)
+            for (int y = 0; y < TowerDefenseGame.GridHeight; y++)
             {
-                for (int x = 0; x < 10; x++)
+                for (int x = 0; x < TowerDefenseGame.GridWidth; x++)
                 {
                     Rect tile = new Rect(boardLeft + x * cell + 1f, boardTop + y * cell + 1f, cell - 2f, cell - 2f);
                     TowerDefenseTower tower = _towerDefense.GetTowerAt(x, y);

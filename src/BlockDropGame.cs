@@ -24,9 +24,9 @@ internal sealed class BlockDropGame
     public int Score { get; private set; }
     public int LinesCleared { get; private set; }
     /// <summary>
-    /// Level rises every Width (10) cleared lines, so 0-9 lines is level 1 and 10-19 is level 2.
+    /// Level rises every 10 cleared lines, so 0-9 lines is level 1 and 10-19 is level 2.
     /// </summary>
-    public int Level => 1 + LinesCleared / Width;
+    public int Level => 1 + LinesCleared / 10;
     public bool IsGameOver { get; private set; }
     public int ActiveType => _activeType;
     public IList<Vector2Int> ActiveCells

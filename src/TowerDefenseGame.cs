@@ -130,8 +130,7 @@ namespace Zenmeren.REPOArcade
             }
             for (int i = _enemies.Count - 1; i >= 0; i--)
             {
-                // Armored rewards reuse GridWidth, giving 10 money and 18 score.
-                TowerDefenseEnemy enemy = _enemies[i]; if (enemy.Health > 0) continue; _enemies.RemoveAt(i); EnemiesDefeated++; int reward = enemy.IsBoss ? 34 : (enemy.IsArmored ? GridWidth : (enemy.IsFast ? 5 : 6)); Money += reward; Score += enemy.IsBoss ? 75 : (enemy.IsArmored ? GridWidth + 8 : (enemy.IsFast ? 14 : 12)); if (enemy.IsBoss) BossesDefeated++;
+                TowerDefenseEnemy enemy = _enemies[i]; if (enemy.Health > 0) continue; _enemies.RemoveAt(i); EnemiesDefeated++; int reward = enemy.IsBoss ? 34 : (enemy.IsArmored ? 10 : (enemy.IsFast ? 5 : 6)); Money += reward; Score += enemy.IsBoss ? 75 : (enemy.IsArmored ? 18 : (enemy.IsFast ? 14 : 12)); if (enemy.IsBoss) BossesDefeated++;
             }
             // The pause starts only once the wave is spawned, the field is empty and no pause is
             // already counting.
