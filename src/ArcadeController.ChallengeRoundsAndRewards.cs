@@ -13,10 +13,9 @@ public sealed partial class ArcadeController : MonoBehaviour
         DateTime start;
         if (!DateTime.TryParseExact(weekKey, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out start))
         {
-            DateTime local = DateTime.Today;
             // Falls back to this week's Monday. (DayOfWeek + 6) % 7 counts days since Monday:
             // Sunday (0) gives 6 and Monday (1) gives 0.
-            start = local.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
+            start = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek + 6) % 7));
         }
 
         // Seed depends only on the week's start date, so every player gets the same three games

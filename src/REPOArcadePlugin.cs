@@ -382,10 +382,10 @@ namespace Zenmeren.REPOArcade
                     // Bit 0x8000 of the GetAsyncKeyState result is the currently-down flag;
                     // presses are ignored while the game window is unfocused, so typing in other
                     // windows never queues a toggle.
-                    bool primaryDown = _applicationFocused && (NativeGetAsyncKeyState(primaryVirtualKey) & unchecked((short)0x8000)) != 0;
+                    bool primaryDown = _applicationFocused && (NativeGetAsyncKeyState(primaryVirtualKey) & 0x8000) != 0;
                     // When the primary key is itself Insert the backup poll is skipped, so one
                     // physical press cannot queue the same key twice.
-                    bool insertDown = primaryVirtualKey != insertVirtualKey && _applicationFocused && (NativeGetAsyncKeyState(insertVirtualKey) & unchecked((short)0x8000)) != 0;
+                    bool insertDown = primaryVirtualKey != insertVirtualKey && _applicationFocused && (NativeGetAsyncKeyState(insertVirtualKey) & 0x8000) != 0;
                     // Only a rising edge queues a press, and CompareExchange only writes into an
                     // empty slot, so at most one toggle is pending; a press arriving before the
                     // main thread consumes the previous one is dropped, not counted twice.
