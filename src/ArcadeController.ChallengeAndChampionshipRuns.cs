@@ -1,11 +1,6 @@
-using BepInEx;
-using BepInEx.Logging;
-using HarmonyLib;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
-using System.Security.Cryptography;
 using UnityEngine;
 
 namespace Zenmeren.REPOArcade

@@ -1,8 +1,5 @@
 using System;
-using BepInEx;
-using HarmonyLib;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 namespace Zenmeren.REPOArcade
 {

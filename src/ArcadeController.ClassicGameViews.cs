@@ -1,7 +1,3 @@
-using System;
-using BepInEx;
-using HarmonyLib;
-using System.Linq;
 using UnityEngine;
 
 namespace Zenmeren.REPOArcade

@@ -1,7 +1,4 @@
-using BepInEx;
-using System.Linq;
 using UnityEngine;
-using HarmonyLib;
 
 namespace Zenmeren.REPOArcade
 {

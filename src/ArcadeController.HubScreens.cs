@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using BepInEx;
-using HarmonyLib;
 using UnityEngine;
 
 namespace Zenmeren.REPOArcade {

@@ -1,8 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
-using BepInEx;
-using BepInEx.Logging;
-using HarmonyLib;
 using UnityEngine;
 
 namespace Zenmeren.REPOArcade

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using BepInEx;
-using BepInEx.Logging;
 using UnityEngine;
 
 namespace Zenmeren.REPOArcade;

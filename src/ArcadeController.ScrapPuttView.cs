@@ -1,6 +1,3 @@
-using System;
-using BepInEx;
-using HarmonyLib;
 using UnityEngine;
 
 namespace Zenmeren.REPOArcade

@@ -1,9 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections;
-using BepInEx;
-using BepInEx.Logging;
-using HarmonyLib;
 using UnityEngine;
 
 namespace Zenmeren.REPOArcade

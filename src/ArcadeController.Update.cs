@@ -1,6 +1,5 @@
 #nullable disable
 using System;
-using BepInEx.Logging;
 using UnityEngine;
 
 namespace Zenmeren.REPOArcade

@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BepInEx;
-using BepInEx.Logging;
-using HarmonyLib;
 using UnityEngine;
 
 namespace Zenmeren.REPOArcade;
