@@ -329,13 +329,13 @@ namespace Zenmeren.REPOArcade
             GUI.DrawTexture(new Rect(circle.x + 3f, circle.y + 3f, circle.width - 6f, circle.height - 6f), _circleTexture);
             DrawCircleConquestTerrainArt(circle, territory, fill);
             // The rotating sparks only animate when reduce-motion and performance mode are both
-            // off. The eight sparks are spaced 0.785398 rad (π/4) apart.
+            // off. The eight sparks are spaced π/4 rad apart.
             if (territory.Id == _circleConquest.SelectedTerritory && !_reduceMotion && !_performanceMode)
             {
                 float spin = Time.unscaledTime * 0.8f;
                 for (int spark = 0; spark < 8; spark++)
                 {
-                    float angle = spark * 0.785398f + spin;
+                    float angle = spark * (Mathf.PI / 4f) + spin;
                     Vector2 sparkPosition = circle.center + new Vector2(Mathf.Cos(angle) * circleSize * 0.91f, Mathf.Sin(angle) * circleSize * 0.91f);
                     GUI.color = Color.Lerp(new Color(1f, 0.78f, 0.24f, 0.30f), new Color(1f, 0.97f, 0.70f, 0.9f), Mathf.Repeat(spark * 0.125f + Time.unscaledTime * 0.3f, 1f));
                     GUI.DrawTexture(new Rect(sparkPosition.x - 2.2f, sparkPosition.y - 2.2f, 4.4f, 4.4f), _circleTexture);

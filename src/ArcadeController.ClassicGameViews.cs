@@ -201,7 +201,7 @@ namespace Zenmeren.REPOArcade
                     DrawGlowQuad(new Rect(treasureRect.x + treasureRect.width * 0.18f, treasureRect.y + treasureRect.height * 0.12f, treasureRect.width * 0.64f, size), new Color(sparkle.r,sparkle.g,sparkle.b,0.42f), 1);
                     // The two sparkles are about pi radians apart, so they orbit on opposite sides
                     // at 36% of the tile size.
-                    for (int j = 0; j < 2; j++) { float angle = Time.unscaledTime * 2.5f + i * 1.7f + j * 3.14159f; Vector2 point = treasureRect.center + new Vector2(Mathf.Cos(angle) * treasureRect.width * 0.36f, Mathf.Sin(angle) * treasureRect.height * 0.36f); DrawSparkle(point, Mathf.Max(3f, cell * 0.18f), sparkle, Time.unscaledTime * 20f); }
+                    for (int j = 0; j < 2; j++) { float angle = Time.unscaledTime * 2.5f + i * 1.7f + j * Mathf.PI; Vector2 point = treasureRect.center + new Vector2(Mathf.Cos(angle) * treasureRect.width * 0.36f, Mathf.Sin(angle) * treasureRect.height * 0.36f); DrawSparkle(point, Mathf.Max(3f, cell * 0.18f), sparkle, Time.unscaledTime * 20f); }
                 }
                 GUI.Label(treasureRect, "$", _escapeLabelStyle);
                 if (_selectedEffect == "treasure_orbit")

@@ -144,9 +144,9 @@ namespace Zenmeren.REPOArcade
                 {
                     for (int auroraIndex = 0; auroraIndex < segments; auroraIndex++)
                     {
-                        // 6.28318 * 1.5 gives one and a half sine periods across the width. Each
+                        // 2π * 1.5 gives one and a half sine periods across the width. Each
                         // of the 3 waves gets its own speed and a 1.7 rad phase offset.
-                        float waveY = Mathf.Sin((auroraIndex / (float)segments) * 6.28318f * 1.5f + t * (1f + wave * 0.16f) + wave * 1.7f);
+                        float waveY = Mathf.Sin((auroraIndex / (float)segments) * Mathf.PI * 2f * 1.5f + t * (1f + wave * 0.16f) + wave * 1.7f);
                         float y = _windowRect.y + 5f + wave * 2.6f + waveY * 2.1f;
                         // Hue steps across the slices and drifts over time, wrapped into 0..1 as
                         // HSVToRGB expects.
@@ -259,8 +259,8 @@ namespace Zenmeren.REPOArcade
             {
                 for (int portal = 0; portal < 18; portal++)
                 {
-                    // 0.785398 is pi/4, so particles start 45 degrees apart around their orbit.
-                    float angle = t * (0.9f + (portal % 4) * 0.11f) + portal * 0.785398f;
+                    // Particles start π/4 (45 degrees) apart around their orbit.
+                    float angle = t * (0.9f + (portal % 4) * 0.11f) + portal * (Mathf.PI / 4f);
                     float centerX = (portal & 1) == 0 ? _windowRect.xMax - 13f : _windowRect.x + 13f;
                     // Orbit centres creep down each side between 16 px from the top and 16 px from
                     // the bottom, then wrap.
@@ -311,7 +311,7 @@ namespace Zenmeren.REPOArcade
                 Color treasureAura = _selectedEffect == "nightmare_mark" ? new Color(1f, 0.10f, 0.21f, 0.78f) : new Color(1f, 0.72f, 0.15f, 0.74f);
                 for (int orbit = 0; orbit < 8; orbit++)
                 {
-                    float angle = t * (1.2f + orbit * 0.03f) + orbit * 0.785398f;
+                    float angle = t * (1.2f + orbit * 0.03f) + orbit * (Mathf.PI / 4f);
                     float x = orbit % 2 == 0 ? _windowRect.x + 18f : _windowRect.xMax - 18f;
                     float y = _windowRect.y + 20f + Mathf.Repeat(orbit * 31f + t * 8f, Mathf.Max(1f, _windowRect.height - 40f));
                     Vector2 p = new Vector2(x + Mathf.Cos(angle) * 5f, y + Mathf.Sin(angle) * 4f);
@@ -387,7 +387,7 @@ namespace Zenmeren.REPOArcade
                     Color waveColor = wave % 2 == 0 ? new Color(1f, 0.82f, 0.32f, alpha) : new Color(1f, 0.28f, 0.10f, alpha);
                     for (int ray = 0; ray < 28; ray++)
                     {
-                        float a = ray * 6.28318f / 28f + t * (0.2f + wave * 0.08f);
+                        float a = ray * Mathf.PI * 2f / 28f + t * (0.2f + wave * 0.08f);
                         Vector2 p = _windowRect.center + new Vector2(Mathf.Cos(a) * radius, Mathf.Sin(a) * radius);
                         DrawGlowQuad(new Rect(p.x - 1.5f, p.y - 1.5f, 3f, 3f), waveColor, 1);
                     }
