@@ -346,12 +346,12 @@ namespace Zenmeren.REPOArcade
                 var pull = ScrapPuttScreenToWorld(_scrapPuttDragPoint, board, scale) - _scrapPutt.BallPosition;
                 // Caps the pull at 105 world units so the preview and the power meter both top out
                 // at 100%. Further dragging adds nothing.
-                if (pull.magnitude > 105.0f)
-                    pull = pull.normalized * 105.0f;
+                if (pull.magnitude > ScrapPuttGame.MaxPullDistance)
+                    pull = pull.normalized * ScrapPuttGame.MaxPullDistance;
                 // The pull is negated because the player drags backward and the ball travels the
-                // opposite way. The 7.6 factor turns the clamped drag length into a launch speed
+                // opposite way. LaunchStrength (7.6) turns the clamped drag length into a launch speed
                 // for the preview.
-                var projected = -pull * 7.6f;
+                var projected = -pull * ScrapPuttGame.LaunchStrength;
                 for (var step = 1; step <= 16; step++)
                 {
                     var time = step * 0.095f;
@@ -369,7 +369,7 @@ namespace Zenmeren.REPOArcade
                 }
                 // Power is 0..1 from the capped pull, e.g. a 52.5-unit drag reads 50%. The same
                 // value sets the meter width (140 px at full) and its green-to-orange colour.
-                var power = Mathf.Clamp01(pull.magnitude / 105.0f);
+                var power = Mathf.Clamp01(pull.magnitude / ScrapPuttGame.MaxPullDistance);
                 GUI.color = new Color(0.02f, 0.045f, 0.035f, 0.9f);
                 GUI.DrawTexture(new Rect(board.x + 10.0f, board.y + 9.0f, 155.0f, 30.0f), _solidTexture);
                 GUI.color = Color.white;
