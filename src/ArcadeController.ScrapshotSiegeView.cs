@@ -118,9 +118,9 @@ namespace Zenmeren.REPOArcade
                     {
                         float previewTime = step * 0.105f;
                         // This uses the same integration the preview assumes: constant wind
-                        // acceleration on x and the game's downward Gravity of 21 on y, each as half a t². For example,
-                        // step 10 gives t = 1.05 and a drop of 10.5 * 1.1025 ≈ 11.6 units from
-                        // gravity.
+                        // acceleration on x and the game's downward Gravity of 21 on y, each as half
+                        // a t². For example, step 10 gives t = 1.05 and a drop of 10.5 * 1.1025 ≈
+                        // 11.6 units from gravity.
                         Vector2 predictedWorldPosition = _scrapshot.LauncherPosition + previewVelocity * previewTime + new Vector2(0.5f * _scrapshot.Wind * previewTime * previewTime, -0.5f * ScrapshotSiegeGame.Gravity * previewTime * previewTime);
                         // Plotting stops at the first point outside the 100-wide world or below y
                         // = 0. Later dots are never drawn, even if wind would carry the shot back
