@@ -289,7 +289,7 @@ namespace Zenmeren.REPOArcade {
             if (ArcadeButton(new Rect(0f, 68f, 78f, 30f), "BACK", _smallButtonStyle)) { ReturnHome(); return; }
             // "Completed" is an exact ordinal match between the stored key and this week's key.
             // When the key changes, the flag resets without any other step.
-            bool completed = string.Equals(_weeklyLastCompletedKey, weekKey, System.StringComparison.Ordinal);
+            bool completed = string.Equals(_weeklyLastCompletedKey, weekKey, StringComparison.Ordinal);
             GUI.Box(new Rect(0f, 110f, width, 78f), GUIContent.none, _panelStyle);
             GUI.Label(new Rect(14f, 118f, width - 28f, 26f), "WEEK OF " + weekKey + " • " + GetDifficultyName(difficulty), _bodyStyle);
             GUI.Label(new Rect(14f, 148f, width - 28f, 28f), "WEEKLY MODIFIER: " + GetChallengeModifierName(modifier) + " — " + GetChallengeModifierDescription(modifier), _mutedStyle);
